@@ -1,0 +1,31 @@
+// Stand-in for the outside drive library DriveSupport: an item the drive scope can log.
+namespace DriveSupport
+{
+    /// <summary>
+    /// A value the drive scope can record.
+    /// </summary>
+    public class LoggableItem
+    {
+        internal LoggableItem(int index, string name, string units)
+        {
+            Index = index;
+            Name = name;
+            Units = units;
+        }
+
+        /// <summary>
+        /// The index the drive knows the item by.
+        /// </summary>
+        public int Index { get; }
+
+        /// <summary>
+        /// The item name.
+        /// </summary>
+        public string Name { get; }
+
+        /// <summary>
+        /// The units of the item.
+        /// </summary>
+        public string Units { get; }
+    }
+}

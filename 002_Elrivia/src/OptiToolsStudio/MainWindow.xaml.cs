@@ -747,6 +747,20 @@ public partial class MainWindow : Window
         commsTypeMenuItem.Click += OnCommsSetupClick;
         commsSetupButton.Click += OnCommsSetupClick;
 
+        parameterToolButton.Click += (sender, e) => toolSelector.Selection = Tools.Parameter;
+        parameterToolMenuItem.Click += (sender, e) => toolSelector.Selection = Tools.Parameter;
+        monitorToolButton.Click += (sender, e) => toolSelector.Selection = Tools.Monitor;
+        monitorToolMenuItem.Click += (sender, e) => toolSelector.Selection = Tools.Monitor;
+        scopeToolButton.Click += (sender, e) => toolSelector.Selection = Tools.Scope;
+        scopeToolMenuItem.Click += (sender, e) => toolSelector.Selection = Tools.Scope;
+        plcToolButton.Click += (sender, e) => toolSelector.Selection = Tools.Plc;
+        plcToolMenuItem.Click += (sender, e) => toolSelector.Selection = Tools.Plc;
+
+        EraseOptistickButton.Click += (sender, e) => new OptistickEraseParameters(driveSystemView, true) { Owner = this }.ShowDialog();
+        EraseOptistickMenuItem.Click += (sender, e) => new OptistickEraseParameters(driveSystemView, true) { Owner = this }.ShowDialog();
+        EraseOptistickNFCButton.Click += (sender, e) => new OptistickEraseParameters(driveSystemView, false) { Owner = this }.ShowDialog();
+        EraseOptistickNFCMenuItem.Click += (sender, e) => new OptistickEraseParameters(driveSystemView, false) { Owner = this }.ShowDialog();
+
         InstallDriversMenuItem.Click += InstallDriversMenuItem_Click;
         SetupFireWallMenuItem.Click += SetupFireWallMenuItem_Click;
 

@@ -92,13 +92,13 @@ namespace Elrivia.Collections
         /// Allow iteration over the collection
         /// </summary>
         /// <returns>an enumerator for the list</returns>
-        public System.Collections.IEnumerator GetEnumerator() { return items.GetEnumerator(); }
+        public IEnumerator<ItemType> GetEnumerator() { return items.GetEnumerator(); }
 
         /// <summary>
         /// Allow iteration over the collection (alternative syntax of method above)
         /// </summary>
         /// <returns>an enumerator for the list</returns>
-        System.Collections.Generic.IEnumerator<ItemType> System.Collections.Generic.IEnumerable<ItemType>.GetEnumerator()
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
             return items.GetEnumerator();
         }

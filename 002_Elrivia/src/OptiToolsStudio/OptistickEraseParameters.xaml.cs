@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Elrivia.OptiToolsStudio.Resources.StringResources;
 using Elrivia.OptiToolsStudio.Resources.Branding_Resources;
-using Elrivia.OptiToolsStudio.Resources.Images;
 
 namespace Elrivia.OptiToolsStudio
 {

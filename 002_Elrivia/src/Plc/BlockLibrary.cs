@@ -21,7 +21,7 @@ public class BlockLibrary
                 if (entry is SimpleBlockLibraryEntry)
                 {
                     SimpleBlock block = (entry as SimpleBlockLibraryEntry).Block ;
-                    if (block.Id == id)
+                    if (block.ID == id)
                         return block ;
                 }
 

@@ -173,7 +173,7 @@ namespace Elrivia.Plc
             SignalDirection direction = entry.Direction;
 
             // The preview connector is named "In" or "Out" from its direction only.
-            InternalConnectorView connectorView = new InternalConnectorView( new InternalConnector( new Connector( direction == SignalDirection.In ? "In" : "Out", direction, type ) ) );
+            InternalConnectorView connectorView = new InternalConnectorView( new InternalConnector( new Connector( direction == SignalDirection.Input ? "In" : "Out", direction, type ) ) );
             this.connectorViewEntryMap.Add( connectorView, entry );
             connectorView.MouseLeftButtonPressed += this.OnConnectorMouseLeftButtonPressed;
 

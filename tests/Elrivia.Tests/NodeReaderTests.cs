@@ -1,0 +1,54 @@
+using System.Globalization;
+using System.Xml;
+using Elrivia.Plc;
+using Elrivia.Xml;
+using Xunit;
+
+namespace Elrivia.Tests
+{
+    public class NodeReaderTests
+    {
+        private static XmlNode Node( string xml )
+        {
+            var document = new XmlDocument();
+            document.LoadXml( xml );
+            return document.DocumentElement;
+        }
+
+        [Fact]
+        public void TypedReads()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            XmlNode node = Node( "<Block id='12' gain='2.5' type='LinkTo'><Name>Add</Name><Enabled>true</Enabled></Block>" );
+
+            Assert.Equal( 12, NodeReader.GetIntAttribute( node, "id" ) );
+            Assert.Equal( 2.5, NodeReader.GetDoubleAttribute( node, "gain" ) );
+            Assert.Equal( BlockType.LinkTo, NodeReader.GetEnumAttribute( typeof( BlockType ), node, "type" ) );
+            Assert.Equal( "Add", NodeReader.GetStringFromSingleChildNode( node, "Name" ) );
+            Assert.True( NodeReader.GetBoolFromSingleChildNode( node, "Enabled" ) );
+        }
+
+        [Fact]
+        public void HexFormsAreReadAsHex()
+        {
+            XmlNode node = Node( "<V><A>1Fh</A><B>0x1F</B><C>10</C><D>FFFFFFFFh</D></V>" );
+
+            Assert.Equal( 31, NodeReader.GetIntFromSingleChildNode( node, "A" ) );
+            Assert.Equal( 31, NodeReader.GetIntFromSingleChildNode( node, "B" ) );
+            Assert.Equal( 10, NodeReader.GetIntFromSingleChildNode( node, "C" ) );
+            Assert.Equal( -1, NodeReader.GetIntFromSingleChildNode( node, "D" ) );
+        }
+
+        [Fact]
+        public void MissingAttributeIsRefused()
+        {
+            Assert.Throws<NodeReader.Exception>( () => NodeReader.GetIntAttribute( Node( "<Block name='x'/>" ), "id" ) );
+        }
+
+        [Fact]
+        public void DuplicateChildIsRefused()
+        {
+            Assert.Throws<NodeReader.Exception>( () => NodeReader.GetSingleChildNode( Node( "<V><A>1</A><A>2</A></V>" ), "A" ) );
+        }
+    }
+}

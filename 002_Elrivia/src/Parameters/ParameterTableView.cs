@@ -60,20 +60,6 @@ namespace Elrivia.Parameters
         }
 
         /// <summary>
-        /// Saves the values to a parameter file.
-        /// </summary>
-        public void Save(string fileName)
-        {
-            Run("Saving " + fileName, () =>
-            {
-                var document = new XmlDocument();
-                document.AppendChild(Write(document));
-                File.SaveDocument(fileName, document);
-                IsModified = false;
-            });
-        }
-
-        /// <summary>
         /// Loads a project file into the tables of its drive types; fails like Load, and when the
         /// project holds a drive type none of the tables has.
         /// </summary>
@@ -98,29 +84,6 @@ namespace Elrivia.Parameters
                 foreach (var readTable in readTables)
                 {
                     readTable.Item1.Apply(readTable.Item2);
-                }
-            });
-        }
-
-        /// <summary>
-        /// Saves the tables to a project file.
-        /// </summary>
-        public static void SaveProject(string fileName, IList<ParameterTableView> tables)
-        {
-            Run("Saving " + fileName, () =>
-            {
-                var document = new XmlDocument();
-                XmlElement projectNode = document.CreateElement(ProjectNodeName);
-                document.AppendChild(projectNode);
-                foreach (ParameterTableView table in tables)
-                {
-                    projectNode.AppendChild(table.Write(document));
-                }
-
-                File.SaveDocument(fileName, document);
-                foreach (ParameterTableView table in tables)
-                {
-                    table.IsModified = false;
                 }
             });
         }
@@ -174,23 +137,6 @@ namespace Elrivia.Parameters
             }
 
             IsModified = false;
-        }
-
-        private XmlElement Write(XmlDocument document)
-        {
-            XmlElement setNode = document.CreateElement(ParameterFileNodeName);
-            setNode.SetAttribute("DriveType", DriveView.Description.DriveType);
-            ProgressIndicator.Maximum = Parameters.Count;
-            foreach (DriveParameter parameter in Parameters)
-            {
-                XmlElement parameterNode = document.CreateElement(ParameterNodeName);
-                parameterNode.SetAttribute("Number", parameter.Number.ToString(CultureInfo.InvariantCulture));
-                parameterNode.SetAttribute("Value", parameter.Value.ToString("R", CultureInfo.InvariantCulture));
-                setNode.AppendChild(parameterNode);
-                ProgressIndicator.Current = setNode.ChildNodes.Count;
-            }
-
-            return setNode;
         }
 
         /// <summary>

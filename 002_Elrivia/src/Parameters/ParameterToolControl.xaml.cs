@@ -5,15 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using Elrivia.OptiToolsStudio;
 using Elrivia.Utilities;
-using Microsoft.Win32;
-using Branding_String = Elrivia.OptiToolsStudio.Resources.Branding_Resources.BrandingStrings;
-using Language_String = Elrivia.OptiToolsStudio.Resources.StringResources.Strings;
 
 namespace Elrivia.Parameters
 {
     /// <summary>
-    /// The parameter tool: shows the parameter table of the selected drive, and loads and saves
-    /// parameter and project files.
+    /// The parameter tool: shows the parameter table of the selected drive, and loads parameter and
+    /// project files.
     /// </summary>
     public partial class ParameterToolControl : UserControl
     {
@@ -24,7 +21,6 @@ namespace Elrivia.Parameters
         private readonly Dictionary<DriveView, ParameterTableView> tables = new Dictionary<DriveView, ParameterTableView>();
         private ParameterTableView table;
         private string sourceFilePath = "";
-        private bool isProject;
 
         public ParameterToolControl(ToolBar parameterToolBar, DriveSystemView driveSystemView, LicenseMenuManager licenseManager)
         {
@@ -32,21 +28,18 @@ namespace Elrivia.Parameters
             this.parameterToolBar = parameterToolBar;
             this.driveSystemView = driveSystemView;
 
-            // The tool bar and its buttons belong to the main window.
-            ((Button)parameterToolBar.FindName("parameterLoadButton")).Click += OnLoadClick;
-            ((Button)parameterToolBar.FindName("parameterSaveButton")).Click += OnSaveClick;
             driveSystemView.SelectedDriveChanged += ShowDrive;
             ShowDrive(driveSystemView.SelectedDrive);
             Deactivate();
         }
 
         /// <summary>
-        /// Raised when another file is loaded or saved.
+        /// Raised when another file is loaded.
         /// </summary>
         public event SourceFileNameChangedEventHandler SourceFileNameChanged;
 
         /// <summary>
-        /// The name of the file last loaded or saved; "" when none.
+        /// The name of the file last loaded; "" when none.
         /// </summary>
         public string SourceFileName => Path.GetFileName(sourceFilePath);
 
@@ -87,7 +80,7 @@ namespace Elrivia.Parameters
             }
 
             table.Load(fileName);
-            SetSourceFile(fileName, false);
+            SetSourceFile(fileName);
         }
 
         /// <summary>
@@ -107,7 +100,7 @@ namespace Elrivia.Parameters
         public void InitialiseProject(string fileName)
         {
             ParameterTableView.LoadProject(fileName, driveSystemView.Drives.Select(TableOf).ToList());
-            SetSourceFile(fileName, true);
+            SetSourceFile(fileName);
         }
 
         /// <summary>
@@ -144,77 +137,11 @@ namespace Elrivia.Parameters
             parameterDataGrid.ItemsSource = table == null ? null : ParameterTableFormatter.Format(table);
         }
 
-        private void SetSourceFile(string filePath, bool project)
+        private void SetSourceFile(string filePath)
         {
             sourceFilePath = filePath;
-            isProject = project;
             ShowDrive(driveSystemView.SelectedDrive);
             SourceFileNameChanged?.Invoke(SourceFileName);
-        }
-
-        private void OnLoadClick(object sender, RoutedEventArgs e)
-        {
-            if (!CanClose())
-            {
-                return;
-            }
-
-            string fileName = MainWindow.ShowOpenFileNotification(Branding_String.parameterFileExtension, "Parameter files");
-            if (fileName == null)
-            {
-                return;
-            }
-
-            try
-            {
-                Initialise(fileName);
-            }
-            catch (ParameterFileAccessException exception)
-            {
-                MainWindow.ShowErrorMessage(Language_String.failLoadFile + "\n" + exception.Message);
-            }
-        }
-
-        /// <summary>
-        /// Saves to the file last loaded or saved; without one the user names a parameter file.
-        /// </summary>
-        private void OnSaveClick(object sender, RoutedEventArgs e)
-        {
-            if (table == null)
-            {
-                return;
-            }
-
-            string fileName = sourceFilePath;
-            if (fileName == "")
-            {
-                string extension = Branding_String.parameterFileExtension;
-                var dialog = new SaveFileDialog { DefaultExt = extension, Filter = "Parameter files (" + extension + ")|*" + extension };
-                if (dialog.ShowDialog() != true)
-                {
-                    return;
-                }
-
-                fileName = dialog.FileName;
-            }
-
-            try
-            {
-                if (isProject)
-                {
-                    ParameterTableView.SaveProject(fileName, driveSystemView.Drives.Select(TableOf).ToList());
-                }
-                else
-                {
-                    table.Save(fileName);
-                }
-
-                SetSourceFile(fileName, isProject);
-            }
-            catch (ParameterFileAccessException exception)
-            {
-                MainWindow.ShowErrorMessage(exception.Message);
-            }
         }
     }
 }

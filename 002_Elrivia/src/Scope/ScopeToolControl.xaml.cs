@@ -9,7 +9,6 @@ using DriveSupport;
 using Elrivia.OptiToolsStudio;
 using Elrivia.Utilities;
 using Elrivia.Xml;
-using Branding_String = Elrivia.OptiToolsStudio.Resources.Branding_Resources.BrandingStrings;
 using Language_String = Elrivia.OptiToolsStudio.Resources.StringResources.Strings;
 
 namespace Elrivia.Scope
@@ -47,11 +46,8 @@ namespace Elrivia.Scope
             this.driveSystemView = driveSystemView;
             readTimer.Tick += OnReadTimerTick;
 
-            // The scope tool bar and its buttons belong to the main window.
-            MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
-            scopeToolBar = mainWindow.scopeToolBar;
-            mainWindow.scopeLoadButton.Click += OnLoadClick;
-            mainWindow.scopeLoadSettingButton.Click += OnLoadSettingClick;
+            // The scope tool bar belongs to the main window.
+            scopeToolBar = ((MainWindow)Application.Current.MainWindow).scopeToolBar;
         }
 
         /// <summary>
@@ -305,14 +301,10 @@ namespace Elrivia.Scope
             if(!isActive || !initialiseRequest)
                 return;
             initialiseRequest = false;
-            LoadFile(DropFile, initialiseFilePath);
-        }
-
-        private void LoadFile(Action<string> load, string filePath)
-        {
+            // The launch path in MainWindow has no catch of its own.
             try
             {
-                load(filePath);
+                DropFile(initialiseFilePath);
             }
             catch(ScopeFileAccessException)
             {
@@ -323,20 +315,6 @@ namespace Elrivia.Scope
         private void OnReadTimerTick(object sender, EventArgs eventArguments)
         {
             ReadFromDrive();
-        }
-
-        private void OnLoadClick(object sender, RoutedEventArgs eventArguments)
-        {
-            string filePath = MainWindow.ShowOpenFileNotification(Branding_String.scopeFileExtension, Branding_String.applicationName);
-            if(filePath != null)
-                LoadFile(DropFile, filePath);
-        }
-
-        private void OnLoadSettingClick(object sender, RoutedEventArgs eventArguments)
-        {
-            string filePath = MainWindow.ShowOpenFileNotification(Branding_String.scopeSettingFileExtension, Branding_String.applicationName);
-            if(filePath != null)
-                LoadFile(DropConfigFile, filePath);
         }
     }
 }

@@ -233,12 +233,11 @@ namespace DriveSupport
         }
 
         /// <summary>
-        /// Erases parameter sets or formats the stick connected over BLE; false when no stick is connected.
+        /// Erases parameter sets or formats the stick connected over BLE; tells the user when no stick is found.
         /// </summary>
         public bool EraseOptistick(ushort commandValue)
         {
-            // The stand-in finds no stick, so nothing is erased.
-            return false;
+            return NoDeviceFound("No stick was found over Bluetooth LE.");
         }
 
         /// <summary>
@@ -246,9 +245,7 @@ namespace DriveSupport
         /// </summary>
         public bool EraseOptistickViaNfc(bool eDrive, bool pDrive, bool vDrive, bool plc)
         {
-            Notification.ShowNotification?.Invoke("No NFC reader was found.", AppName,
-                Notification.NotificationButtons.OK, Notification.NotificationIcons.Error);
-            return false;
+            return NoDeviceFound("No NFC reader was found.");
         }
 
         /// <summary>
@@ -262,27 +259,27 @@ namespace DriveSupport
         }
 
         /// <summary>
-        /// Looks for newer drive definition files on the update server; the stand-in reaches none and says so unless silent.
+        /// Looks for newer drive definition files on the update server; the stand-in reaches none.
         /// </summary>
         public bool CheckForDefinitionFileUpdates(bool silent, out bool updated)
         {
-            return UpdateServerUnreachable(silent, out updated);
+            return UpdateServerUnreachable(out updated);
         }
 
         /// <summary>
-        /// Looks for newer drive firmware on the update server; the stand-in reaches none and says so unless silent.
+        /// Looks for newer drive firmware on the update server; the stand-in reaches none.
         /// </summary>
         public bool CheckForFirmwareFileUpdates(bool silent, out bool updated)
         {
-            return UpdateServerUnreachable(silent, out updated);
+            return UpdateServerUnreachable(out updated);
         }
 
         /// <summary>
-        /// Looks for newer option-module firmware on the update server; the stand-in reaches none and says so unless silent.
+        /// Looks for newer option-module firmware on the update server; the stand-in reaches none.
         /// </summary>
         public bool CheckForSpecificOptionFirmwareFileUpdates(bool silent, out bool updated)
         {
-            return UpdateServerUnreachable(silent, out updated);
+            return UpdateServerUnreachable(out updated);
         }
 
         /// <summary>
@@ -299,14 +296,15 @@ namespace DriveSupport
             }
         }
 
-        private bool UpdateServerUnreachable(bool silent, out bool updated)
+        private bool NoDeviceFound(string message)
         {
-            if (!silent)
-            {
-                Notification.ShowNotification?.Invoke("The update server could not be reached.", AppName,
-                    Notification.NotificationButtons.OK, Notification.NotificationIcons.Warning);
-            }
+            Notification.ShowNotification?.Invoke(message, AppName,
+                Notification.NotificationButtons.OK, Notification.NotificationIcons.Error);
+            return false;
+        }
 
+        private static bool UpdateServerUnreachable(out bool updated)
+        {
             updated = false;
             return false;
         }

@@ -42,12 +42,13 @@ namespace Elrivia.OptiToolsStudio
             this.monitorToolSupported = monitorToolSupported;
             this.scopeToolSupported = scopeToolSupported;
             serialPortName = SerialPort.GetPortNames().FirstOrDefault();
-            SetSerialPort(serialPortName);
+            SetSerialPort();
             UpdateDriveSupport();
         }
 
         /// <summary>
-        /// Raised when another drive is selected, and when the drive views are to be shown again.
+        /// Raised when another drive or scope drive is selected, and when the drive views are to be
+        /// shown again.
         /// </summary>
         public event SelectedDriveChangedEventHandler SelectedDriveChanged;
 
@@ -157,7 +158,7 @@ namespace Elrivia.OptiToolsStudio
                 }
 
                 commsType = value;
-                SetSerialPort(commsType == CommsType.Serial ? serialPortName : null);
+                SetSerialPort();
                 CommsTypeChanged?.Invoke();
             }
         }
@@ -176,11 +177,7 @@ namespace Elrivia.OptiToolsStudio
                 }
 
                 serialPortName = value;
-                if (commsType == CommsType.Serial)
-                {
-                    SetSerialPort(value);
-                }
-
+                SetSerialPort();
                 SerialPortChanged?.Invoke();
             }
         }
@@ -239,6 +236,8 @@ namespace Elrivia.OptiToolsStudio
                 }
 
                 SelectedScopeDrive = CreateDriveView(drive);
+                // The main window shows the scope drive's firmware when it hears of a drive change.
+                SelectedDriveChanged?.Invoke(selectedDrive);
             }
 
             return SelectedScopeDrive;
@@ -333,14 +332,14 @@ namespace Elrivia.OptiToolsStudio
             return new DriveView(drive) { Mode = mode, ScopeSupported = scopeToolSupported };
         }
 
-        private void SetSerialPort(string portName)
+        private void SetSerialPort()
         {
             if (DriveSupport.serialPort != null && DriveSupport.serialPort.IsOpen)
             {
                 DriveSupport.serialPort.Close();
             }
 
-            DriveSupport.serialPort = portName == null ? null : new SerialPort(portName);
+            DriveSupport.serialPort = commsType == CommsType.Serial && serialPortName != null ? new SerialPort(serialPortName) : null;
         }
 
         private static bool RunStickOperation(Func<bool> operation)

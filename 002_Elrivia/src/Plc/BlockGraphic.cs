@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -18,8 +17,6 @@ namespace Elrivia.Plc
         protected BlockGraphic( BlockView blockView, bool isOnDiagram ) : base( isOnDiagram )
         {
             this.View = blockView;
-            this.MouseLeftButtonDown += this.OnMouseLeftButtonDown;
-            this.MouseLeftButtonUp += ( sender, eventArguments ) => this.View.NotifyMouseLeftButtonReleased( this.ClickPosition( eventArguments ) );
 
             if( isOnDiagram )
             {
@@ -27,8 +24,7 @@ namespace Elrivia.Plc
                 this.ContextMenuOpening += this.OnContextMenuOpening;
             }
 
-            blockView.AppearanceChanged += this.Draw;
-            this.Draw();
+            this.Attach( blockView, this.Draw );
         }
 
         protected BlockView View { get; }
@@ -110,21 +106,6 @@ namespace Elrivia.Plc
                 this.AddConnectionPoint( connectionPointView,
                                          this.View.NotifyConnectionMouseLeftButtonPressed,
                                          this.View.NotifyConnectionMouseLeftButtonReleased );
-            }
-        }
-
-        /// <summary>
-        /// A double click is passed on instead of its second press.
-        /// </summary>
-        private void OnMouseLeftButtonDown( object sender, MouseButtonEventArgs eventArguments )
-        {
-            if( eventArguments.ClickCount == 2 )
-            {
-                this.View.NotifyMouseDoubleClicked();
-            }
-            else
-            {
-                this.View.NotifyMouseLeftButtonPressed( this.ClickPosition( eventArguments ) );
             }
         }
 

@@ -98,7 +98,7 @@ namespace Elrivia.Plc
                             throw new FormatException( "Each row needs an index and a value" );
                         }
 
-                        curve.SetValue( row, int.Parse( parts[1], CultureInfo.CurrentCulture ), int.Parse( parts[0], CultureInfo.CurrentCulture ) );
+                        curve.SetValue( row, int.Parse( parts[0], CultureInfo.CurrentCulture ), int.Parse( parts[1], CultureInfo.CurrentCulture ) );
                     }
                 } );
             }

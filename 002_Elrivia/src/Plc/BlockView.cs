@@ -1,4 +1,3 @@
-using System.Windows;
 using Elrivia.Collections;
 
 namespace Elrivia.Plc
@@ -12,13 +11,11 @@ namespace Elrivia.Plc
     /// View of one placed block. It holds the display state (selection, errors, found, simulation)
     /// and one view per connection point, and turns the input of its graphic into events.
     /// </summary>
-    public class BlockView
+    public class BlockView : ConnectableView<BlockView>
     {
         private readonly BasicCollection<ConnectionPointView> connectionPoints = new BasicCollection<ConnectionPointView>();
         private readonly FindSourceDescriptionDelegate sourceDescriptionFinder;
         private bool hasCompilationError;
-        private bool isSelected;
-        private bool isSimulationRunning;
         private bool showErrors;
         private bool showFound;
 
@@ -41,27 +38,9 @@ namespace Elrivia.Plc
             block.AllSequenceNumberChanged += this.OnAllSequenceNumberChanged;
         }
 
-        public delegate void MouseDoubleClickedEventHandler( BlockView blockView );
-
-        public delegate void MouseButtonEventHandler( BlockView blockView, Point clickPosition );
-
-        public delegate void ConnectionMouseButtonEventHandler( BlockView blockView, ConnectionPointView connectionPointView );
-
         public delegate void ChangedEventHandler();
 
         public delegate void RequestEventHandler( BlockView blockView );
-
-        public event AppearanceChangedEventHandler AppearanceChanged;
-
-        public event MouseDoubleClickedEventHandler MouseDoubleClicked;
-
-        public event MouseButtonEventHandler MouseLeftButtonPressed;
-
-        public event MouseButtonEventHandler MouseLeftButtonReleased;
-
-        public event ConnectionMouseButtonEventHandler ConnectionMouseLeftButtonPressed;
-
-        public event ConnectionMouseButtonEventHandler ConnectionMouseLeftButtonReleased;
 
         /// <summary>
         /// The block's configuration or one of its property values has changed.
@@ -104,23 +83,9 @@ namespace Elrivia.Plc
 
         public UserParameterManager UserParameterManager { get; set; }
 
-        public bool IsSelected
-        {
-            get { return this.isSelected; }
-            set
-            {
-                this.isSelected = value;
-                this.OnAppearanceChanged();
-            }
-        }
-
         public bool HasCompilationError
         {
-            set
-            {
-                this.hasCompilationError = value;
-                this.OnAppearanceChanged();
-            }
+            set { this.SetAndNotify( ref this.hasCompilationError, value ); }
         }
 
         /// <summary>
@@ -149,21 +114,7 @@ namespace Elrivia.Plc
         public bool ShowFound
         {
             get { return this.showFound; }
-            set
-            {
-                this.showFound = value;
-                this.OnAppearanceChanged();
-            }
-        }
-
-        public bool IsSimulationRunning
-        {
-            get { return this.isSimulationRunning; }
-            set
-            {
-                this.isSimulationRunning = value;
-                this.OnAppearanceChanged();
-            }
+            set { this.SetAndNotify( ref this.showFound, value ); }
         }
 
         /// <summary>
@@ -175,49 +126,6 @@ namespace Elrivia.Plc
             return this.Type == other.Type &&
                    this.Block.Block.ID == other.Block.Block.ID &&
                    this.Block.Block.Name == other.Block.Block.Name;
-        }
-
-        /// <summary>
-        /// The click position is relative to the block's Position, as the handlers add it to that.
-        /// </summary>
-        public void NotifyMouseLeftButtonPressed( Point clickPosition )
-        {
-            if( this.MouseLeftButtonPressed != null )
-            {
-                this.MouseLeftButtonPressed( this, clickPosition );
-            }
-        }
-
-        public void NotifyMouseLeftButtonReleased( Point clickPosition )
-        {
-            if( this.MouseLeftButtonReleased != null )
-            {
-                this.MouseLeftButtonReleased( this, clickPosition );
-            }
-        }
-
-        public void NotifyMouseDoubleClicked()
-        {
-            if( this.MouseDoubleClicked != null )
-            {
-                this.MouseDoubleClicked( this );
-            }
-        }
-
-        public void NotifyConnectionMouseLeftButtonPressed( ConnectionPointView connectionPointView )
-        {
-            if( this.ConnectionMouseLeftButtonPressed != null )
-            {
-                this.ConnectionMouseLeftButtonPressed( this, connectionPointView );
-            }
-        }
-
-        public void NotifyConnectionMouseLeftButtonReleased( ConnectionPointView connectionPointView )
-        {
-            if( this.ConnectionMouseLeftButtonReleased != null )
-            {
-                this.ConnectionMouseLeftButtonReleased( this, connectionPointView );
-            }
         }
 
         public void NotifyRequestBringToFront()
@@ -279,14 +187,6 @@ namespace Elrivia.Plc
             if( this.SequenceChanged != null )
             {
                 this.SequenceChanged();
-            }
-        }
-
-        private void OnAppearanceChanged()
-        {
-            if( this.AppearanceChanged != null )
-            {
-                this.AppearanceChanged();
             }
         }
     }

@@ -48,7 +48,7 @@ namespace Elrivia.Plc
             this.textBox.LostKeyboardFocus += ( sender, eventArguments ) => this.EndTextEdit();
             this.thumb.DragDelta += this.OnThumbDragDelta;
             this.thumb.DragCompleted += ( sender, eventArguments ) => this.view.NotifyResizeComplete();
-            commentBoxView.AppearanceChanged += this.Update;
+            commentBoxView.FollowWhileShown( this, this.Update );
             this.Update();
         }
 

@@ -6,10 +6,8 @@ namespace Elrivia.Plc
     /// View of one comment box. Text, size and border edits made in its graphic are applied to
     /// the comment box and announced by events.
     /// </summary>
-    public class CommentBoxView
+    public class CommentBoxView : PlcView
     {
-        private bool isSelected;
-
         public CommentBoxView( CommentBox commentBox )
         {
             this.CommentBox = commentBox;
@@ -26,8 +24,6 @@ namespace Elrivia.Plc
         public delegate void ResizeCompleteEventHandler( CommentBoxView commentBoxView );
 
         public delegate void BorderVisibilityChangedEventHandler( CommentBoxView commentBoxView, bool isVisible );
-
-        public event AppearanceChangedEventHandler AppearanceChanged;
 
         public event MouseButtonEventHandler MouseLeftButtonPressed;
 
@@ -50,16 +46,6 @@ namespace Elrivia.Plc
         /// The comment box's position in diagram units.
         /// </summary>
         public Position Position => this.CommentBox.Position;
-
-        public bool IsSelected
-        {
-            get { return this.isSelected; }
-            set
-            {
-                this.isSelected = value;
-                this.OnAppearanceChanged();
-            }
-        }
 
         /// <summary>
         /// Set by the graphic while its text is being edited.
@@ -117,14 +103,6 @@ namespace Elrivia.Plc
             if( this.BorderVisibilityChanged != null )
             {
                 this.BorderVisibilityChanged( this, isVisible );
-            }
-        }
-
-        private void OnAppearanceChanged()
-        {
-            if( this.AppearanceChanged != null )
-            {
-                this.AppearanceChanged();
             }
         }
     }

@@ -147,12 +147,13 @@ public class CompositeBlock : Block
     }
 
     /// <summary>
-    /// Listens to the shuffle requests of a new sub-block and, for a composite, of the blocks inside it
+    /// Listens to the shuffle requests and removed points of a new sub-block and, for a composite, to the shuffle requests of the blocks inside it
     /// </summary>
     /// <param name="block">The sub-block added</param>
     private void OnSubBlockAdded (BlockInstantiation block)
     {
         block.RequestSequenceShuffle += OnSubBlockRequestSequenceShuffle ;
+        block.ConnectionPoints.Removed += OnSubBlockConnectionPointRemoved ;
         if (block.Block is CompositeBlock)
             (block.Block as CompositeBlock).RequestSequenceShuffle += OnSubBlockRequestSequenceShuffle ;
     }
@@ -164,8 +165,31 @@ public class CompositeBlock : Block
     private void OnSubBlockRemoved (BlockInstantiation block)
     {
         block.RequestSequenceShuffle -= OnSubBlockRequestSequenceShuffle ;
+        block.ConnectionPoints.Removed -= OnSubBlockConnectionPointRemoved ;
         if (block.Block is CompositeBlock)
             (block.Block as CompositeBlock).RequestSequenceShuffle -= OnSubBlockRequestSequenceShuffle ;
+    }
+
+    /// <summary>
+    /// Takes a point that a sub-block no longer has (fewer points, or a connector gone) out of its net; a net left
+    /// joining fewer than two points goes too
+    /// </summary>
+    /// <param name="point">The point removed</param>
+    private void OnSubBlockConnectionPointRemoved (ConnectionPoint point)
+    {
+        foreach (Net net in this.nets)
+        {
+            if (net.ConnectionPoints.Includes (point))
+            {
+                net.ConnectionPoints.Remove (point) ;
+                if (net.ConnectionPoints.Count < 2)
+                {
+                    net.ConnectionPoints.Clear () ;
+                    this.nets.Remove (net) ;
+                }
+                break ;
+            }
+        }
     }
 
     /// <summary>

@@ -5,10 +5,9 @@ namespace Elrivia.Plc
     /// its signal from a net (a block input, or the inside end of a composite's output) is an
     /// error while no net joins it.
     /// </summary>
-    public class ConnectionPointView
+    public class ConnectionPointView : PlcView
     {
         private readonly bool isReceiving;
-        private bool isSelected;
         private bool isShowingError;
 
         /// <summary>
@@ -22,8 +21,6 @@ namespace Elrivia.Plc
             connectionPoint.PositionChanged += point => this.OnAppearanceChanged();
         }
 
-        public event AppearanceChangedEventHandler AppearanceChanged;
-
         /// <summary>
         /// Canvas units per diagram unit that the connection points are drawn with.
         /// </summary>
@@ -35,16 +32,6 @@ namespace Elrivia.Plc
         /// The point's absolute position in diagram units.
         /// </summary>
         public Position Position => this.ConnectionPoint.Position;
-
-        public bool IsSelected
-        {
-            get { return this.isSelected; }
-            set
-            {
-                this.isSelected = value;
-                this.OnAppearanceChanged();
-            }
-        }
 
         /// <summary>
         /// Checks the point when errors are switched on; the result holds until the next
@@ -60,13 +47,5 @@ namespace Elrivia.Plc
         }
 
         public bool IsShowingError => this.isShowingError;
-
-        private void OnAppearanceChanged()
-        {
-            if( this.AppearanceChanged != null )
-            {
-                this.AppearanceChanged();
-            }
-        }
     }
 }

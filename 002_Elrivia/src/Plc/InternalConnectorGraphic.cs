@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Elrivia.Plc
@@ -22,10 +21,7 @@ namespace Elrivia.Plc
         public InternalConnectorGraphic( InternalConnectorView connectorView, bool isOnDiagram ) : base( isOnDiagram )
         {
             this.view = connectorView;
-            this.MouseLeftButtonDown += this.OnMouseLeftButtonDown;
-            this.MouseLeftButtonUp += ( sender, eventArguments ) => this.view.NotifyMouseLeftButtonReleased( this.ClickPosition( eventArguments ) );
-            connectorView.AppearanceChanged += this.Draw;
-            this.Draw();
+            this.Attach( connectorView, this.Draw );
         }
 
         protected override double Scaling => InternalConnectorView.Scaling;
@@ -53,18 +49,6 @@ namespace Elrivia.Plc
             this.AddConnectionPoint( this.view.ConnectionPoint,
                                      this.view.NotifyConnectionMouseLeftButtonPressed,
                                      this.view.NotifyConnectionMouseLeftButtonReleased );
-        }
-
-        private void OnMouseLeftButtonDown( object sender, MouseButtonEventArgs eventArguments )
-        {
-            if( eventArguments.ClickCount == 2 )
-            {
-                this.view.NotifyMouseDoubleClicked();
-            }
-            else
-            {
-                this.view.NotifyMouseLeftButtonPressed( this.ClickPosition( eventArguments ) );
-            }
         }
     }
 }

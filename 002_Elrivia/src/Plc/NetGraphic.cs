@@ -17,7 +17,7 @@ namespace Elrivia.Plc
         {
             this.view = netView;
             this.Content = this.drawing;
-            netView.AppearanceChanged += this.Draw;
+            netView.FollowWhileShown( this, this.Draw );
             this.Draw();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using Elrivia.Collections;
 
@@ -13,19 +14,19 @@ namespace Elrivia.Plc
     public class NetRepresentation
     {
         /// <summary>
-        /// Every net that has been represented, for finding the nets that join a point.
+        /// The represented nets that hold each point. Weak, so the points and nets of a closed
+        /// program are not kept.
         /// </summary>
-        private static readonly List<Net> representedNets = new List<Net>();
+        private static readonly ConditionalWeakTable<ConnectionPoint, List<Net>> pointNets = new ConditionalWeakTable<ConnectionPoint, List<Net>>();
         private readonly BasicCollection<NetView.LineView> lines = new BasicCollection<NetView.LineView>();
 
         public NetRepresentation( Net net )
         {
             this.Net = net;
-            representedNets.Add( net );
 
             foreach( ConnectionPoint connectionPoint in net.ConnectionPoints )
             {
-                connectionPoint.PositionChanged += this.OnPointPositionChanged;
+                this.Attach( connectionPoint );
             }
 
             net.Changed += changedNet => this.Update();
@@ -53,18 +54,27 @@ namespace Elrivia.Plc
         /// </summary>
         internal static bool IsConnected( ConnectionPoint connectionPoint )
         {
-            return representedNets.Exists( net => net.ConnectionPoints.Count > 1 && net.ConnectionPoints.Includes( connectionPoint ) );
+            List<Net> nets;
+
+            return pointNets.TryGetValue( connectionPoint, out nets ) && nets.Exists( net => net.ConnectionPoints.Count > 1 );
+        }
+
+        private void Attach( ConnectionPoint connectionPoint )
+        {
+            connectionPoint.PositionChanged += this.OnPointPositionChanged;
+            pointNets.GetOrCreateValue( connectionPoint ).Add( this.Net );
         }
 
         private void OnConnectionPointAdded( ConnectionPoint connectionPoint )
         {
-            connectionPoint.PositionChanged += this.OnPointPositionChanged;
+            this.Attach( connectionPoint );
             this.Update();
         }
 
         private void OnConnectionPointRemoved( ConnectionPoint connectionPoint )
         {
             connectionPoint.PositionChanged -= this.OnPointPositionChanged;
+            pointNets.GetOrCreateValue( connectionPoint ).Remove( this.Net );
             this.Update();
         }
 

@@ -7,10 +7,9 @@ namespace Elrivia.Plc
     /// View of one net: its lines, its display state, and the input of its graphic turned into
     /// events that name the line that was hit.
     /// </summary>
-    public class NetView
+    public class NetView : PlcView
     {
         private readonly NetRepresentation netRepresentation;
-        private bool isSelected;
         private bool isSimulationRunning;
 
         public NetView( NetRepresentation netRepresentation )
@@ -20,8 +19,6 @@ namespace Elrivia.Plc
         }
 
         public delegate void MouseEventHandler( NetView netView, LineView line, Point position );
-
-        public event AppearanceChangedEventHandler AppearanceChanged;
 
         public event MouseEventHandler MouseLeftButtonPressed;
 
@@ -41,24 +38,10 @@ namespace Elrivia.Plc
         /// </summary>
         public IReadCollection<LineView> Lines => this.netRepresentation.Lines;
 
-        public bool IsSelected
-        {
-            get { return this.isSelected; }
-            set
-            {
-                this.isSelected = value;
-                this.OnAppearanceChanged();
-            }
-        }
-
         public bool IsSimulationRunning
         {
             get { return this.isSimulationRunning; }
-            set
-            {
-                this.isSimulationRunning = value;
-                this.OnAppearanceChanged();
-            }
+            set { this.SetAndNotify( ref this.isSimulationRunning, value ); }
         }
 
         /// <summary>
@@ -85,14 +68,6 @@ namespace Elrivia.Plc
             if( this.MouseDoubleClicked != null )
             {
                 this.MouseDoubleClicked( this, line, position );
-            }
-        }
-
-        private void OnAppearanceChanged()
-        {
-            if( this.AppearanceChanged != null )
-            {
-                this.AppearanceChanged();
             }
         }
 

@@ -58,6 +58,28 @@ namespace Elrivia.Plc
         }
 
         /// <summary>
+        /// Draws the view now and, while the graphic is shown, on each change; passes presses and
+        /// releases on the graphic to the view, a double click instead of its second press.
+        /// </summary>
+        protected void Attach<TView>( ConnectableView<TView> view, AppearanceChangedEventHandler draw ) where TView : ConnectableView<TView>
+        {
+            this.MouseLeftButtonDown += ( sender, eventArguments ) =>
+            {
+                if( eventArguments.ClickCount == 2 )
+                {
+                    view.NotifyMouseDoubleClicked();
+                }
+                else
+                {
+                    view.NotifyMouseLeftButtonPressed( this.ClickPosition( eventArguments ) );
+                }
+            };
+            this.MouseLeftButtonUp += ( sender, eventArguments ) => view.NotifyMouseLeftButtonReleased( this.ClickPosition( eventArguments ) );
+            view.FollowWhileShown( this, draw );
+            draw();
+        }
+
+        /// <summary>
         /// Relative to the view's Position: in diagram units on a diagram, where the handlers add
         /// it to that Position; in canvas units in the library, where it is the grab point of a
         /// drag.

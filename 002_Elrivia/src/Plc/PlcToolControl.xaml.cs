@@ -199,13 +199,15 @@ namespace Elrivia.Plc
             this.diagramCanvas.PreviewMouseLeftButtonDown += ( sender, eventArguments ) => this.currentView.NotifyPreviewLeftMouseButtonPressed( eventArguments.GetPosition( this.diagramCanvas ) );
             this.diagramCanvas.MouseLeftButtonDown += ( sender, eventArguments ) => this.currentView.NotifyLeftMouseButtonPressed( eventArguments.GetPosition( this.diagramCanvas ) );
             this.diagramScrollViewer.PreviewMouseLeftButtonUp += this.OnPreviewMouseLeftButtonUp;
-            this.diagramCanvas.MouseLeftButtonUp += ( sender, eventArguments ) => this.currentView.NotifyLeftMouseButtonReleased( eventArguments.GetPosition( this.diagramCanvas ) );
+            // Releases off the paper end a drag too, as moves follow the mouse over the whole viewer.
+            this.diagramScrollViewer.MouseLeftButtonUp += ( sender, eventArguments ) => this.currentView.NotifyLeftMouseButtonReleased( eventArguments.GetPosition( this.diagramCanvas ) );
             this.diagramCanvas.PreviewMouseRightButtonDown += ( sender, eventArguments ) => this.contextMenuPosition = eventArguments.GetPosition( this.diagramCanvas );
             this.diagramScrollViewer.MouseMove += ( sender, eventArguments ) =>
                 this.currentView.NotifyMouseMoved( eventArguments.GetPosition( this.diagramCanvas ), eventArguments.LeftButton == MouseButtonState.Pressed );
             this.diagramCanvas.MouseEnter += ( sender, eventArguments ) => this.currentView.NotifyMouseEntered();
             this.diagramCanvas.MouseLeave += ( sender, eventArguments ) => this.currentView.NotifyMouseLeft();
             this.diagramCanvas.PreviewMouseWheel += this.OnPreviewMouseWheel;
+            this.diagramScrollViewer.PreviewKeyDown += this.OnPreviewKeyDown;
             this.diagramCanvas.DragEnter += this.OnDragOver;
             this.diagramCanvas.DragOver += this.OnDragOver;
             this.diagramCanvas.Drop += this.OnDrop;
@@ -577,10 +579,14 @@ namespace Elrivia.Plc
             return block.Properties.OfType<StringPropertyInstantiation>().Select( property => property.Value ).FirstOrDefault();
         }
 
+        /// <summary>
+        /// The renumbering gives the new sheet the program's highest sequence number, after which
+        /// blocks dropped on it are numbered.
+        /// </summary>
         private void OnSheetAdded( CompositeBlock sheet )
         {
             this.AddSheetView( sheet );
-            this.isModified = true;
+            this.OnBlockCompositionChanged();
         }
 
         private void OnSheetRemoved( CompositeBlock sheet )
@@ -603,13 +609,17 @@ namespace Elrivia.Plc
             view.IsSimulationRunning = this.isSimulationRunning;
             view.CreatePrintablePage = ( pageSize, pageOrigin ) => CreatePrintablePage( view, pageSize, pageOrigin );
 
-            view.Changed += this.OnChanged;
+            view.Changed += () => this.OnDiagramChanged( view );
             view.SequenceChanged += this.OnChanged;
             view.BlockCompositionChanged += this.OnBlockCompositionChanged;
             view.RequestDiagramChange += this.OnRequestDiagramChange;
             view.ZoomChanged += this.OnZoomChanged;
             view.RequestPan += this.OnRequestPan;
-            view.PaperChanged += blockDiagram => this.OnContentChanged( view );
+            view.PaperChanged += blockDiagram =>
+            {
+                this.OnChanged();
+                this.OnContentChanged( view );
+            };
             view.BlockOrderChanged += () => this.OnContentChanged( view );
             view.BlockViews.Added += blockView => this.OnContentChanged( view );
             view.BlockViews.Removed += blockView => this.OnContentChanged( view );
@@ -664,6 +674,19 @@ namespace Elrivia.Plc
         }
 
         /// <summary>
+        /// Shown error marks are worked out again, as the change may have joined or cut nets.
+        /// </summary>
+        private void OnDiagramChanged( BlockDiagramView view )
+        {
+            this.OnChanged();
+
+            if( this.showErrors )
+            {
+                view.ShowErrors = true;
+            }
+        }
+
+        /// <summary>
         /// Blocks added or removed anywhere renumber the sequence of the whole program.
         /// </summary>
         private void OnBlockCompositionChanged()
@@ -707,6 +730,21 @@ namespace Elrivia.Plc
         {
             this.currentView.NotifyMouseWheel( eventArguments.Delta, eventArguments.GetPosition( this.diagramCanvas ) );
             eventArguments.Handled = true;
+        }
+
+        /// <summary>
+        /// A click on the diagram focuses the viewer, which would scroll with the arrow keys that
+        /// move the selection and keep them from the main window; they go to the diagram instead.
+        /// </summary>
+        private void OnPreviewKeyDown( object sender, KeyEventArgs eventArguments )
+        {
+            var key = eventArguments.Key;
+
+            if( eventArguments.OriginalSource == this.diagramScrollViewer && ( key == Key.Left || key == Key.Right || key == Key.Up || key == Key.Down ) )
+            {
+                this.NotifyKeyDown( eventArguments );
+                eventArguments.Handled = true;
+            }
         }
 
         private void OnDragOver( object sender, DragEventArgs eventArguments )

@@ -301,6 +301,7 @@ namespace Elrivia.Plc
 
                 if( net.ConnectionPoints.Count < 2 )
                 {
+                    net.ConnectionPoints.Clear();
                     diagram.Nets.Remove( net );
                 }
             }

@@ -34,6 +34,14 @@ namespace DriveSupport
         public DriveSupport()
         {
             comms = new Comms(this);
+            // The stand-in has no drive to read parameters from: a tick without a link ends the polling.
+            parameterTimer.Elapsed += (sender, e) =>
+            {
+                if (!IsConnect)
+                {
+                    parameterTimer.Stop();
+                }
+            };
         }
 
         /// <summary>

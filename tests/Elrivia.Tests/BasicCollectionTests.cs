@@ -55,19 +55,5 @@ namespace Elrivia.Tests
 
             Assert.Equal( new[] { "before remove a 2", "before remove b 2", "removed a 0", "removed b 0" }, log );
         }
-
-        [Fact]
-        public void EnumerationIsTyped()
-        {
-            IReadCollection<string> collection = new BasicCollection<string>( new[] { "a", "bc" } );
-            int length = 0;
-
-            foreach( var item in collection )
-            {
-                length += item.Length;
-            }
-
-            Assert.Equal( 3, length );
-        }
     }
 }

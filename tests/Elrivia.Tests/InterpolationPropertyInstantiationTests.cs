@@ -16,10 +16,12 @@ namespace Elrivia.Tests
         {
             InterpolationPropertyInstantiation curve = Curve();
             curve.SetValue( 0, 1, 10 );
+            curve.SetValue( 1, 2, 20 );
 
+            curve.RowCount = 1;
             curve.RowCount = 3;
 
-            Assert.Equal( (1, 10, 0), (curve.GetIndex( 0 ), curve.GetValue( 0 ), curve.GetIndex( 2 )) );
+            Assert.Equal( (1, 10, 0, 0), (curve.GetIndex( 0 ), curve.GetValue( 0 ), curve.GetIndex( 1 ), curve.GetValue( 1 )) );
             Assert.Throws<ApplicationException>( () => curve.RowCount = 5 );
         }
 

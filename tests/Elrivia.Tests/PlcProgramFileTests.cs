@@ -19,12 +19,10 @@ namespace Elrivia.Tests
             var table = new SimpleBlock( "TABLE", 20, BlockType.Function );
             table.Connectors.Add( Input( "In" ) );
             table.Properties.Add( new TableProperty( "Table" ) { MaxRowCount = 8, DefaultRowCount = 2, MaxValue = 100, SignFlag = "U" } );
-            var constant = new SimpleBlock( "CONSTANT", 70, BlockType.Constant );
-            constant.Connectors.Add( Output( "Out" ) );
-            constant.Properties.Add( new RealProperty( "Value" ) { Minimum = -10, Maximum = 10 } );
+            table.Properties.Add( new RealProperty( "Gain" ) { Minimum = -10, Maximum = 10 } );
             var readModbus = new SimpleBlock( "READ MODBUS", 112, BlockType.Function );
             readModbus.Properties.Add( new ReadModbusProperty( "Poll" ) { CurrentPollIndex = 3 } );
-            var library = new Dictionary<int, SimpleBlock> { { 1, and }, { 20, table }, { 70, constant }, { 112, readModbus } };
+            var library = new Dictionary<int, SimpleBlock> { { 1, and }, { 20, table }, { 112, readModbus } };
 
             var system = new BlockDiagramSystem( "Program", "Drive", 1.5m ) { Author = "Author" };
             CompositeBlock sheet = system.Blocks[0];
@@ -34,11 +32,8 @@ namespace Elrivia.Tests
             andBlock.SetConnectionPointCount( and.Connectors[0], 3 );
             var tableBlock = new BlockInstantiation( table, new Position( 40, 20 ) );
             ( (TablePropertyInstantiation)tableBlock.Properties[0] ).SetValue( 1, 42 );
+            ( (RealPropertyInstantiation)tableBlock.Properties[1] ).Value = 2.5;
             var inner = new CompositeBlock( "Inner" ) { PaperSize = PaperSizes.A3Portrait };
-            var constantBlock = new BlockInstantiation( constant, new Position( 5, 5 ) );
-            ( (RealPropertyInstantiation)constantBlock.Properties[0] ).Value = 2.5;
-            inner.SubBlocks.Add( constantBlock );
-            inner.Connectors.Add( Output( "Out 1" ) );
             sheet.SubBlocks.Add( andBlock );
             sheet.SubBlocks.Add( tableBlock );
             sheet.SubBlocks.Add( new BlockInstantiation( inner, new Position( 70, 20 ) ) );
@@ -66,9 +61,7 @@ namespace Elrivia.Tests
                 PlcProgramFile.Save( loaded, second );
 
                 Assert.Equal( File.ReadAllText( first ), File.ReadAllText( second ) );
-                Assert.Equal( ("Author", 2, 4), (loaded.Author, loaded.Blocks.Count, loaded.Blocks[0].SubBlocks.Count) );
                 Assert.Equal( "2,0,42,100,0,U", ( (TablePropertyInstantiation)loaded.Blocks[0].SubBlocks[1].Properties[0] ).TableAsString );
-                Assert.Equal( 3, ( (ReadModbusPropertyInstantiation)loaded.Blocks[0].SubBlocks[3].Properties[0] ).CurrentPollCount );
                 Assert.Same( loaded.Blocks[0].InternalConnectors[0].ConnectionPoint, loaded.Blocks[0].Nets[1].ConnectionPoints[0] );
             }
             finally

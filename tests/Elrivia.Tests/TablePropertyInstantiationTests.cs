@@ -16,10 +16,12 @@ namespace Elrivia.Tests
         {
             TablePropertyInstantiation table = Table();
             table.SetValue( 0, 7 );
+            table.SetValue( 1, 8 );
 
+            table.RowCount = 1;
             table.RowCount = 3;
 
-            Assert.Equal( (7, 0), (table.GetValue( 0 ), table.GetValue( 2 )) );
+            Assert.Equal( (7, 0, 0), (table.GetValue( 0 ), table.GetValue( 1 ), table.GetValue( 2 )) );
             Assert.Throws<ApplicationException>( () => table.RowCount = 6 );
         }
 

@@ -28,11 +28,6 @@ namespace Elrivia.OptiToolsStudio
 
         private void OkButton_OnClick(object sender, RoutedEventArgs e)
         {
-            if (ItemsListBox.SelectedItem == null)
-            {
-                return;
-            }
-
             DialogResult = true;
         }
     }

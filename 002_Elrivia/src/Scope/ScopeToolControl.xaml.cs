@@ -27,7 +27,6 @@ namespace Elrivia.Scope
     {
         public delegate void SourceFileNameChangedEventHandler(string name);
 
-        private static ProgressIndicator progressIndicator;
         private readonly DriveSystemView driveSystemView;
         private readonly ToolBar scopeToolBar;
         private readonly DispatcherTimer readTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
@@ -53,10 +52,7 @@ namespace Elrivia.Scope
         /// <summary>
         /// Reports the loading of scope data files.
         /// </summary>
-        public static ProgressIndicator ProgressIndicator
-        {
-            set { progressIndicator = value; }
-        }
+        public static ProgressIndicator ProgressIndicator { get; set; }
 
         /// <summary>
         /// Show the given views of the online drive and read its logged samples.
@@ -172,9 +168,9 @@ namespace Elrivia.Scope
             {
                 ScopeViews views = SelectChannels(root);
                 List<XmlNode> sampleNodes = NodeReader.GetMultipleChildNodes(root, "Sample");
-                progressIndicator.IsEnabled = true;
-                progressIndicator.Message = System.IO.Path.GetFileName(filePath);
-                progressIndicator.Maximum = sampleNodes.Count;
+                ProgressIndicator.IsEnabled = true;
+                ProgressIndicator.Message = System.IO.Path.GetFileName(filePath);
+                ProgressIndicator.Maximum = sampleNodes.Count;
                 List<double[]> samples = new List<double[]>();
                 foreach(XmlNode sampleNode in sampleNodes)
                 {
@@ -183,7 +179,7 @@ namespace Elrivia.Scope
                         throw new ScopeFileAccessException("Sample " + samples.Count + " does not hold one value per channel");
                     samples.Add(values);
                     if(samples.Count % 100 == 0)
-                        progressIndicator.Current = samples.Count;
+                        ProgressIndicator.Current = samples.Count;
                 }
                 views.LoggingController.Samples = samples;
             }
@@ -193,7 +189,7 @@ namespace Elrivia.Scope
             }
             finally
             {
-                progressIndicator.IsEnabled = false;
+                ProgressIndicator.IsEnabled = false;
             }
 
             // The file's samples stay shown: no more reads from the drive replace them.

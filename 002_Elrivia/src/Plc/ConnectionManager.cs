@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 namespace Elrivia.Plc
@@ -158,12 +159,7 @@ namespace Elrivia.Plc
         /// </summary>
         private bool IsDriving( ConnectionPoint point )
         {
-            var isInternal = false;
-
-            foreach( var connector in this.view.CompositeBlock.InternalConnectors )
-            {
-                isInternal |= connector.ConnectionPoint == point;
-            }
+            var isInternal = this.view.CompositeBlock.InternalConnectors.Any( connector => connector.ConnectionPoint == point );
 
             return ( point.Direction == SignalDirection.Output ) != isInternal;
         }

@@ -76,17 +76,21 @@ public class InternalConnector
 
     #endregion
 
-    #region Private members
+    #region Internal constants
 
     /// <summary>
     /// The width of an internal connector
     /// </summary>
-    private const int Width = 8 ;
+    internal const int Width = 8 ;
 
     /// <summary>
     /// The height of an internal connector
     /// </summary>
-    private const int Height = 4 ;
+    internal const int Height = 4 ;
+
+    #endregion
+
+    #region Private members
 
     /// <summary>
     /// Backing variable for the position

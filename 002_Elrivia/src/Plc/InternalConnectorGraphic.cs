@@ -10,11 +10,8 @@ namespace Elrivia.Plc
     /// </summary>
     public class InternalConnectorGraphic : PlcGraphic
     {
-        /// <summary>
-        /// The size of an internal connector in diagram units.
-        /// </summary>
-        private const double TagWidth = 8;
-        private const double TagHeight = 4;
+        private const double TagWidth = InternalConnector.Width;
+        private const double TagHeight = InternalConnector.Height;
         private const double TipLength = 1.5;
         private readonly InternalConnectorView view;
 

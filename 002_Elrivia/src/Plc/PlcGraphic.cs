@@ -28,7 +28,7 @@ namespace Elrivia.Plc
             }
         }
 
-        protected bool IsOnDiagram { get; }
+        private bool IsOnDiagram { get; }
 
         /// <summary>
         /// Canvas units per diagram unit.

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Threading;
 using Elrivia.OptiToolsStudio;
 using Elrivia.OptiToolsStudio.Resources.Branding_Resources;
 using Elrivia.OptiToolsStudio.Resources.StringResources;
@@ -37,6 +38,7 @@ namespace Elrivia.Plc
         private bool isActive;
         private bool showErrors;
         private bool isSimulationRunning;
+        private bool isRedrawPending;
         private Point contextMenuPosition;
 
         public PlcToolControl( DriveSystemView driveSystemView, LicenseMenuManager licenseManager )
@@ -470,6 +472,7 @@ namespace Elrivia.Plc
         /// </summary>
         private void Redraw()
         {
+            this.isRedrawPending = false;
             this.diagramCanvas.Children.Clear();
             this.diagramCanvas.Width = this.currentView.PaperWidth;
             this.diagramCanvas.Height = this.currentView.PaperHeight;
@@ -565,8 +568,9 @@ namespace Elrivia.Plc
                 return null;
             }
 
+            var label = LinkLabel( block );
             var sources = this.diagramViews.Where( view => view.CompositeBlock.SubBlocks.Any(
-                subBlock => subBlock.Block.Type == BlockType.LinkTo && LinkLabel( subBlock ) == LinkLabel( block ) ) );
+                subBlock => subBlock.Block.Type == BlockType.LinkTo && LinkLabel( subBlock ) == label ) );
 
             return string.Join( ", ", sources.Select( view => view.Name ) );
         }
@@ -660,11 +664,16 @@ namespace Elrivia.Plc
             }
         }
 
+        /// <summary>
+        /// One action can add or remove many views (a paste, a delete), so the shown diagram is
+        /// drawn again once, after the action.
+        /// </summary>
         private void OnContentChanged( BlockDiagramView view )
         {
-            if( view == this.currentView )
+            if( view == this.currentView && !this.isRedrawPending )
             {
-                this.Redraw();
+                this.isRedrawPending = true;
+                this.Dispatcher.BeginInvoke( DispatcherPriority.Normal, new Action( this.Redraw ) );
             }
         }
 

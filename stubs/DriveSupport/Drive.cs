@@ -31,12 +31,7 @@ namespace DriveSupport
 
             foreach (XmlElement item in ddf.SelectNodes("Scope/Item"))
             {
-                ScopeItemList.Add(new LoggableItem(ReadInt(item, "Index"), item.GetAttribute("Name"), item.GetAttribute("Units")));
-            }
-
-            foreach (XmlElement trip in ddf.SelectNodes("Scope/Trip"))
-            {
-                ScopeTripCodeList.Add(new LoggingTripCode(ReadInt(trip, "Code"), trip.GetAttribute("Description")));
+                ScopeItemList.Add(new LoggableItem(item.GetAttribute("Name"), item.GetAttribute("Units")));
             }
 
             foreach (XmlElement parameter in ddf.SelectNodes("Parameters/Parameter"))

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
-using System.Timers;
 using System.Xml;
 
 namespace DriveSupport
@@ -16,8 +15,6 @@ namespace DriveSupport
     /// </summary>
     public class DriveSupport
     {
-        private readonly Timer parameterTimer = new Timer(1000);
-
         /// <summary>
         /// The serial port of the chosen comms setting; null until one is chosen.
         /// </summary>
@@ -34,14 +31,6 @@ namespace DriveSupport
         public DriveSupport()
         {
             comms = new Comms(this);
-            // The stand-in has no drive to read parameters from: a tick without a link ends the polling.
-            parameterTimer.Elapsed += (sender, e) =>
-            {
-                if (!IsConnect)
-                {
-                    parameterTimer.Stop();
-                }
-            };
         }
 
         /// <summary>
@@ -137,12 +126,12 @@ namespace DriveSupport
         /// <summary>
         /// The folder of the installed drive definition files.
         /// </summary>
-        public string DdfFolder { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DDF");
+        public string DdfFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DDF");
 
         /// <summary>
         /// The folder of the downloaded firmware files.
         /// </summary>
-        public string FirmwareFolder { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Firmware");
+        public string FirmwareFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Firmware");
 
         /// <summary>
         /// Parses a hexadecimal number, with or without a leading "0x".
@@ -199,7 +188,6 @@ namespace DriveSupport
         /// </summary>
         public void CloseCommunication()
         {
-            StopParameterTimer();
             if (serialPort != null && serialPort.IsOpen)
             {
                 serialPort.Close();
@@ -207,11 +195,11 @@ namespace DriveSupport
         }
 
         /// <summary>
-        /// Starts keeping the parameter table in step with the drive.
+        /// Starts keeping the parameter table in step with the drive; the stand-in has no drive to
+        /// keep it in step with.
         /// </summary>
         public void StartParameterTimer()
         {
-            parameterTimer.Start();
         }
 
         /// <summary>
@@ -219,7 +207,6 @@ namespace DriveSupport
         /// </summary>
         public void StopParameterTimer()
         {
-            parameterTimer.Stop();
         }
 
         /// <summary>

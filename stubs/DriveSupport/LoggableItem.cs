@@ -6,17 +6,11 @@ namespace DriveSupport
     /// </summary>
     public class LoggableItem
     {
-        internal LoggableItem(int index, string name, string units)
+        internal LoggableItem(string name, string units)
         {
-            Index = index;
             Name = name;
             Units = units;
         }
-
-        /// <summary>
-        /// The index the drive knows the item by.
-        /// </summary>
-        public int Index { get; }
 
         /// <summary>
         /// The item name.

@@ -6,20 +6,5 @@ namespace DriveSupport
     /// </summary>
     public class LoggingTripCode
     {
-        internal LoggingTripCode(int code, string description)
-        {
-            Code = code;
-            Description = description;
-        }
-
-        /// <summary>
-        /// The trip code.
-        /// </summary>
-        public int Code { get; }
-
-        /// <summary>
-        /// What the trip means.
-        /// </summary>
-        public string Description { get; }
     }
 }

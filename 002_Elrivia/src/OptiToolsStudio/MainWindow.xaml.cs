@@ -761,6 +761,16 @@ public partial class MainWindow : Window
         EraseOptistickNFCButton.Click += (sender, e) => new OptistickEraseParameters(driveSystemView, false) { Owner = this }.ShowDialog();
         EraseOptistickNFCMenuItem.Click += (sender, e) => new OptistickEraseParameters(driveSystemView, false) { Owner = this }.ShowDialog();
 
+        parameterLoadButton.Click += (sender, e) => OpenFile(Branding_String.parameterFileExtension, "Parameter files");
+        parameterTableLoadMenuItem.Click += (sender, e) => OpenFile(Branding_String.parameterFileExtension, "Parameter files");
+        parameterSaveButton.Click += (sender, e) => parameterTool?.Save();
+        parameterTableSaveMenuItem.Click += (sender, e) => parameterTool?.Save();
+        loadProjectMenuItem.Click += (sender, e) => OpenFile(Branding_String.projectParameterFileExtension, "Project files");
+        scopeLoadButton.Click += (sender, e) => OpenFile(Branding_String.scopeFileExtension, "Scope data files");
+        scopeLoadDataMenuItem.Click += (sender, e) => OpenFile(Branding_String.scopeFileExtension, "Scope data files");
+        scopeLoadSettingButton.Click += (sender, e) => OpenFile(Branding_String.scopeSettingFileExtension, "Scope settings files");
+        scopeLoadConfigMenuItem.Click += (sender, e) => OpenFile(Branding_String.scopeSettingFileExtension, "Scope settings files");
+
         InstallDriversMenuItem.Click += InstallDriversMenuItem_Click;
         SetupFireWallMenuItem.Click += SetupFireWallMenuItem_Click;
 
@@ -2033,6 +2043,26 @@ public partial class MainWindow : Window
         {
             toolSelector.Selection = Tools.Scope;
             scopeTool.DropConfigFile(filePath);
+        }
+    }
+
+    /// <summary>
+    /// Asks for a file of the given extension and opens it as a dropped one; a failure is shown
+    /// with its reason.
+    /// </summary>
+    private void OpenFile(string extension, string filterText)
+    {
+        string filePath = ShowOpenFileNotification(extension, filterText);
+        if(filePath == null)
+            return;
+
+        try
+        {
+            DropFile(filePath);
+        }
+        catch(Exception exception)
+        {
+            ShowErrorMessage(Language_String.failLoadFile + " " + exception.Message);
         }
     }
 

@@ -3,7 +3,7 @@ using System.Windows;
 namespace Elrivia.OptiToolsStudio
 {
     /// <summary>
-    /// Lists the third party components of the application and their licences.
+    /// Tells the user that the application contains no third party components.
     /// </summary>
     public partial class ThirdPartyLicenseWindow : Window
     {

@@ -7,7 +7,8 @@ namespace Elrivia.OptiToolsStudio
     {
         public delegate void SelectionChangedEventHandler(Tools selection);
 
-        private Tools selection = Tools.None;
+        // The parameter tool is the fallback when a launch file fails to load before any selection.
+        private Tools selection = Tools.Parameter;
 
         /// <summary>
         /// Raised when Selection changes to a different tool.

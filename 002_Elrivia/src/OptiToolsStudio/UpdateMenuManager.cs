@@ -17,11 +17,11 @@ namespace Elrivia.OptiToolsStudio
     {
         public delegate void UpdateStateEventHandler(bool value);
 
-        private readonly DriveSystemView driveSystemView;
-
+        /// <summary>
+        /// Application updates need nothing of the drive system.
+        /// </summary>
         public UpdateMenuManager(DriveSystemView driveSystemView)
         {
-            this.driveSystemView = driveSystemView;
         }
 
         /// <summary>
@@ -57,19 +57,13 @@ namespace Elrivia.OptiToolsStudio
 
         /// <summary>
         /// True when the manifest offers a newer version than this application; size is the size
-        /// of the update in bytes. Unless silent, the user is told when there is no update.
+        /// of the update in bytes. The check is always silent: the user is told only of an update.
         /// </summary>
         public bool CheckForApplicationUpdates(bool silent, out int size)
         {
             Manifest = ReadManifest();
             size = Manifest?.Size ?? 0;
-            bool updateAvailable = Manifest != null && Manifest.Version > Assembly.GetExecutingAssembly().GetName().Version;
-            if (!silent && !updateAvailable)
-            {
-                MainWindow.ShowInformationMessage("No application update is available.");
-            }
-
-            return updateAvailable;
+            return Manifest != null && Manifest.Version > Assembly.GetExecutingAssembly().GetName().Version;
         }
 
         /// <summary>

@@ -89,6 +89,22 @@ namespace Elrivia.Parameters
         }
 
         /// <summary>
+        /// Writes the values to a parameter file; a failure raises ParameterFileAccessException.
+        /// </summary>
+        public void Save(string fileName)
+        {
+            Write(fileName, new[] { this }, ParameterFileNodeName);
+        }
+
+        /// <summary>
+        /// Writes the values of the tables to a project file; fails like Save.
+        /// </summary>
+        public static void SaveProject(string fileName, IList<ParameterTableView> tables)
+        {
+            Write(fileName, tables, ProjectNodeName);
+        }
+
+        /// <summary>
         /// Raises ArgumentException when the value is outside the parameter's limits.
         /// </summary>
         internal static void CheckRange(DriveParameter parameter, double value)
@@ -127,6 +143,37 @@ namespace Elrivia.Parameters
             }
 
             return values;
+        }
+
+        /// <summary>
+        /// Writes one ParameterFile element per table, the root element itself for a parameter file.
+        /// </summary>
+        private static void Write(string fileName, IList<ParameterTableView> tables, string rootName)
+        {
+            Run("Saving " + fileName, () =>
+            {
+                var document = new XmlDocument();
+                XmlElement root = document.CreateElement(rootName);
+                document.AppendChild(root);
+                foreach (ParameterTableView table in tables)
+                {
+                    XmlElement setNode = rootName == ParameterFileNodeName ? root : (XmlElement)root.AppendChild(document.CreateElement(ParameterFileNodeName));
+                    setNode.SetAttribute("DriveType", table.DriveView.Description.DriveType);
+                    foreach (DriveParameter parameter in table.Parameters)
+                    {
+                        XmlElement parameterNode = document.CreateElement(ParameterNodeName);
+                        parameterNode.SetAttribute("Number", parameter.Number.ToString(CultureInfo.InvariantCulture));
+                        parameterNode.SetAttribute("Value", parameter.Value.ToString("R", CultureInfo.InvariantCulture));
+                        setNode.AppendChild(parameterNode);
+                    }
+                }
+
+                File.SaveDocument(fileName, document);
+                foreach (ParameterTableView table in tables)
+                {
+                    table.IsModified = false;
+                }
+            });
         }
 
         private void Apply(Dictionary<DriveParameter, double> values)

@@ -4,13 +4,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Elrivia.OptiToolsStudio;
+using Elrivia.OptiToolsStudio.Resources.Branding_Resources;
 using Elrivia.Utilities;
+using Microsoft.Win32;
 
 namespace Elrivia.Parameters
 {
     /// <summary>
-    /// The parameter tool: shows the parameter table of the selected drive, and loads parameter and
-    /// project files.
+    /// The parameter tool: shows the parameter table of the selected drive, and loads and saves
+    /// parameter and project files.
     /// </summary>
     public partial class ParameterToolControl : UserControl
     {
@@ -34,12 +36,12 @@ namespace Elrivia.Parameters
         }
 
         /// <summary>
-        /// Raised when another file is loaded.
+        /// Raised when another file is loaded or saved.
         /// </summary>
         public event SourceFileNameChangedEventHandler SourceFileNameChanged;
 
         /// <summary>
-        /// The name of the file last loaded; "" when none.
+        /// The name of the file last loaded or saved; "" when none.
         /// </summary>
         public string SourceFileName => Path.GetFileName(sourceFilePath);
 
@@ -74,13 +76,46 @@ namespace Elrivia.Parameters
         /// </summary>
         public void Initialise(string fileName)
         {
-            if (table == null)
+            SelectedTable.Load(fileName);
+            SetSourceFile(fileName);
+        }
+
+        /// <summary>
+        /// Saves the values to the file last loaded or saved, all drives when it is a project file;
+        /// with none, to a parameter file the user names. A failure is shown.
+        /// </summary>
+        public void Save()
+        {
+            string filePath = sourceFilePath;
+            if (filePath == "")
             {
-                throw new ParameterFileAccessException("No drive is selected.");
+                var dialog = new SaveFileDialog { Filter = string.Format("*{0}|*{0}", BrandingStrings.parameterFileExtension) };
+                if (dialog.ShowDialog() != true)
+                {
+                    return;
+                }
+
+                filePath = dialog.FileName;
             }
 
-            table.Load(fileName);
-            SetSourceFile(fileName);
+            try
+            {
+                if (filePath.EndsWith(BrandingStrings.projectParameterFileExtension))
+                {
+                    ParameterTableView.SaveProject(filePath, driveSystemView.Drives.Select(TableOf).ToList());
+                }
+                else
+                {
+                    SelectedTable.Save(filePath);
+                }
+            }
+            catch (ParameterFileAccessException exception)
+            {
+                MainWindow.ShowErrorMessage(exception.Message);
+                return;
+            }
+
+            SetSourceFile(filePath);
         }
 
         /// <summary>
@@ -113,6 +148,8 @@ namespace Elrivia.Parameters
                 InitialiseProject(filePath);
             }
         }
+
+        private ParameterTableView SelectedTable => table ?? throw new ParameterFileAccessException("No drive is selected.");
 
         private ParameterTableView TableOf(DriveView drive)
         {

@@ -11,11 +11,15 @@ namespace Elrivia.Plc
     /// <summary>
     /// Edits the property values of a placed block: reals and strings in text boxes, selections in
     /// a combo box, table rows as one value per line and interpolation rows as "index, value" per
-    /// line. The values are written to the block when OK is pressed.
+    /// line. The values are written to the block when OK is pressed and every edit is good.
     /// </summary>
     internal partial class BlockPropertiesWindow : Window
     {
-        private readonly List<Action> applyActions = new List<Action>();
+        /// <summary>
+        /// Each checks its edit, on a copy of the property where the block checks it, and returns
+        /// the action that writes it to the block.
+        /// </summary>
+        private readonly List<Func<Action>> editChecks = new List<Func<Action>>();
 
         internal BlockPropertiesWindow( BlockInstantiation block )
         {
@@ -42,14 +46,19 @@ namespace Elrivia.Plc
                 var real = (RealPropertyInstantiation)property;
 
                 textBox.Text = real.Value.ToString( CultureInfo.CurrentCulture );
-                this.applyActions.Add( () => real.Value = double.Parse( textBox.Text, CultureInfo.CurrentCulture ) );
+                this.editChecks.Add( () =>
+                {
+                    var edited = new RealPropertyInstantiation( (RealProperty)real.Property ) { Value = double.Parse( textBox.Text, CultureInfo.CurrentCulture ) };
+
+                    return () => real.Value = edited.Value;
+                } );
             }
             else if( property is StringPropertyInstantiation )
             {
                 var text = (StringPropertyInstantiation)property;
 
                 textBox.Text = text.Value;
-                this.applyActions.Add( () => text.Value = textBox.Text );
+                this.editChecks.Add( () => () => text.Value = textBox.Text );
             }
             else if( property is SelectionPropertyInstantiation )
             {
@@ -57,7 +66,7 @@ namespace Elrivia.Plc
                 var comboBox = new ComboBox { ItemsSource = ( (SelectionProperty)property.Property ).Options, SelectedIndex = selection.Value };
 
                 editor = comboBox;
-                this.applyActions.Add( () => selection.Value = comboBox.SelectedIndex );
+                this.editChecks.Add( () => () => selection.Value = comboBox.SelectedIndex );
             }
             else if( property is TablePropertyInstantiation )
             {
@@ -65,16 +74,17 @@ namespace Elrivia.Plc
 
                 header += " (one value per line)";
                 SetRows( textBox, Enumerable.Range( 0, table.RowCount ).Select( row => table.GetValue( row ).ToString( CultureInfo.CurrentCulture ) ) );
-                this.applyActions.Add( () =>
+                this.editChecks.Add( () =>
                 {
                     var rows = GetRows( textBox, table.Property.MinRowCount );
-
-                    table.RowCount = rows.Count;
+                    var edited = new TablePropertyInstantiation( table.Property ) { TableAsString = table.TableAsString, RowCount = rows.Count };
 
                     for( var row = 0; row < rows.Count; row++ )
                     {
-                        table.SetValue( row, int.Parse( rows[row], CultureInfo.CurrentCulture ) );
+                        edited.SetValue( row, int.Parse( rows[row], CultureInfo.CurrentCulture ) );
                     }
+
+                    return () => table.TableAsString = edited.TableAsString;
                 } );
             }
             else if( property is InterpolationPropertyInstantiation )
@@ -83,11 +93,10 @@ namespace Elrivia.Plc
 
                 header += " (index, value per line)";
                 SetRows( textBox, Enumerable.Range( 0, curve.RowCount ).Select( row => curve.GetIndex( row ) + ", " + curve.GetValue( row ) ) );
-                this.applyActions.Add( () =>
+                this.editChecks.Add( () =>
                 {
                     var rows = GetRows( textBox, curve.Property.MinRowCount );
-
-                    curve.RowCount = rows.Count;
+                    var edited = new InterpolationPropertyInstantiation( curve.Property ) { TableAsString = curve.TableAsString, RowCount = rows.Count };
 
                     for( var row = 0; row < rows.Count; row++ )
                     {
@@ -98,8 +107,10 @@ namespace Elrivia.Plc
                             throw new FormatException( "Each row needs an index and a value" );
                         }
 
-                        curve.SetValue( row, int.Parse( parts[0], CultureInfo.CurrentCulture ), int.Parse( parts[1], CultureInfo.CurrentCulture ) );
+                        edited.SetValue( row, int.Parse( parts[0], CultureInfo.CurrentCulture ), int.Parse( parts[1], CultureInfo.CurrentCulture ) );
                     }
+
+                    return () => curve.TableAsString = edited.TableAsString;
                 } );
             }
             else
@@ -138,21 +149,25 @@ namespace Elrivia.Plc
         }
 
         /// <summary>
-        /// A value that is refused is reported and the window stays open.
+        /// A value that is refused is reported, nothing is written and the window stays open.
         /// </summary>
         private void OkButton_OnClick( object sender, RoutedEventArgs e )
         {
+            List<Action> applyActions;
+
             try
             {
-                foreach( var applyAction in this.applyActions )
-                {
-                    applyAction();
-                }
+                applyActions = this.editChecks.Select( editCheck => editCheck() ).ToList();
             }
             catch( Exception exception ) when( exception is FormatException || exception is OverflowException || exception is ApplicationException )
             {
                 MainWindow.ShowErrorMessage( exception.Message, this.Title, this );
                 return;
+            }
+
+            foreach( var applyAction in applyActions )
+            {
+                applyAction();
             }
 
             this.DialogResult = true;

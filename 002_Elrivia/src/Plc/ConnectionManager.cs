@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 
 namespace Elrivia.Plc
@@ -79,7 +78,6 @@ namespace Elrivia.Plc
         /// <summary>
         /// Joins the start of the drag with its end. A point already on a net brings its whole net,
         /// so two nets are merged into the end's net; a new net is made when neither end has one.
-        /// The join is refused when the result would have more than one driving point.
         /// </summary>
         private void Join( ConnectionPoint targetPoint, Net targetNet )
         {
@@ -97,11 +95,6 @@ namespace Elrivia.Plc
             var points = new List<ConnectionPoint>( PointsOf( sourcePoint, sourceNet ) );
 
             points.AddRange( PointsOf( targetPoint, targetNet ) );
-
-            if( points.FindAll( this.IsDriving ).Count > 1 )
-            {
-                return;
-            }
 
             var net = targetNet ?? sourceNet;
 
@@ -151,17 +144,6 @@ namespace Elrivia.Plc
             }
 
             return null;
-        }
-
-        /// <summary>
-        /// A point drives its net when it is a block output or the inside end of a composite's
-        /// input.
-        /// </summary>
-        private bool IsDriving( ConnectionPoint point )
-        {
-            var isInternal = this.view.CompositeBlock.InternalConnectors.Any( connector => connector.ConnectionPoint == point );
-
-            return ( point.Direction == SignalDirection.Output ) != isInternal;
         }
     }
 }

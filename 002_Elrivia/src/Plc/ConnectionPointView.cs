@@ -29,11 +29,6 @@ namespace Elrivia.Plc
         public ConnectionPoint ConnectionPoint { get; }
 
         /// <summary>
-        /// The point's absolute position in diagram units.
-        /// </summary>
-        public Position Position => this.ConnectionPoint.Position;
-
-        /// <summary>
         /// Checks the point when errors are switched on; the result holds until the next
         /// assignment.
         /// </summary>

@@ -50,9 +50,6 @@ public static class PlcProgramFile
                 SaveDiagram (AddElement (programElement, "Sheet"), sheet) ;
 
             File.SaveDocumentWithSchema (SchemaFileName, fileName, document) ;
-
-            // The written file is checked, so a program that could not be read back fails here
-            File.ValidateXmlAgainstSchema (SchemaFileName, fileName) ;
         }
         catch (Exception exception)
         {

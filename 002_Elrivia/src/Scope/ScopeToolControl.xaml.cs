@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -159,29 +160,29 @@ namespace Elrivia.Scope
 
         /// <summary>
         /// Load a scope data file and show its samples. Offline the views are those of the drive
-        /// type the file names, which becomes the scope drive.
+        /// type the file names, which becomes the scope drive. A refused file changes no view.
         /// </summary>
         public void DropFile(string filePath)
         {
             XmlNode root = LoadRoot(filePath, "ScopeData");
+            List<double[]> samples = new List<double[]>();
             try
             {
-                ScopeViews views = SelectChannels(root);
+                int channels = NodeReader.GetMultipleChildNodes(root, "Channel").Count;
                 List<XmlNode> sampleNodes = NodeReader.GetMultipleChildNodes(root, "Sample");
                 ProgressIndicator.IsEnabled = true;
                 ProgressIndicator.Message = System.IO.Path.GetFileName(filePath);
                 ProgressIndicator.Maximum = sampleNodes.Count;
-                List<double[]> samples = new List<double[]>();
                 foreach(XmlNode sampleNode in sampleNodes)
                 {
-                    double[] values = NodeReader.GetMultipleChildNodes(sampleNode, "Value").Select(NodeReader.GetDoubleFromNode).ToArray();
-                    if(values.Length != views.LoggingController.Channels.Length)
+                    double[] values = NodeReader.GetMultipleChildNodes(sampleNode, "Value").Select(ReadNumber).ToArray();
+                    if(values.Length != channels)
                         throw new ScopeFileAccessException("Sample " + samples.Count + " does not hold one value per channel");
                     samples.Add(values);
                     if(samples.Count % 100 == 0)
                         ProgressIndicator.Current = samples.Count;
                 }
-                views.LoggingController.Samples = samples;
+                SelectChannels(root).LoggingController.Samples = samples;
             }
             catch(NodeReader.Exception exception)
             {
@@ -207,7 +208,8 @@ namespace Elrivia.Scope
             XmlNode root = LoadRoot(filePath, "ScopeSettings");
             try
             {
-                SelectChannels(root).LoggingControllerView.TriggerLevel = NodeReader.GetDoubleFromSingleChildNode(root, "TriggerLevel");
+                double triggerLevel = ReadNumber(NodeReader.GetMandatorySingleChildNode(root, "TriggerLevel"));
+                SelectChannels(root).LoggingControllerView.TriggerLevel = triggerLevel;
             }
             catch(NodeReader.Exception exception)
             {
@@ -229,32 +231,48 @@ namespace Elrivia.Scope
         }
 
         /// <summary>
+        /// The number a node holds; scope files are written in the invariant culture.
+        /// </summary>
+        private static double ReadNumber(XmlNode node)
+        {
+            string text = NodeReader.GetStringFromNode(node);
+            if(!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
+                throw new ScopeFileAccessException("<" + node.Name + "> holds no number: " + text);
+            return value;
+        }
+
+        /// <summary>
         /// Offline, show the views of the drive type the file names; then select the file's
-        /// channel items on the views shown.
+        /// channel items on the views shown. The views are changed only when every item is known.
         /// </summary>
         private ScopeViews SelectChannels(XmlNode root)
         {
+            ScopeViews views = scopeViews;
             if(!driveSystemView.IsOnline)
             {
                 string driveType = NodeReader.GetStringAttribute(root, "DriveType");
                 DriveView scopeDrive = driveSystemView.SelectScopeDrive(driveType);
                 if(scopeDrive == null)
                     throw new ScopeFileAccessException("No drive definition for drive type " + driveType);
-                ShowViews(scopeDrive.ScopeViews);
+                views = scopeDrive.ScopeViews;
             }
 
             List<XmlNode> channelNodes = NodeReader.GetMultipleChildNodes(root, "Channel");
-            if(scopeViews == null || channelNodes.Count != scopeViews.LoggingController.Channels.Length)
+            if(views == null || channelNodes.Count != views.LoggingController.Channels.Length)
                 throw new ScopeFileAccessException("The file does not name one item per scope channel");
+            LoggableItem[] items = new LoggableItem[channelNodes.Count];
             for(int channel = 0; channel < channelNodes.Count; channel++)
             {
                 string itemName = NodeReader.GetStringAttribute(channelNodes[channel], "Item");
-                LoggableItem item = scopeViews.LoggableItemList.Find(loggableItem => loggableItem.Name == itemName);
-                if(item == null)
+                items[channel] = views.LoggableItemList.Find(loggableItem => loggableItem.Name == itemName);
+                if(items[channel] == null)
                     throw new ScopeFileAccessException("The drive cannot log " + itemName);
-                scopeViews.LoggingControllerView.SelectChannel(channel, item);
             }
-            return scopeViews;
+
+            ShowViews(views);
+            for(int channel = 0; channel < items.Length; channel++)
+                views.LoggingControllerView.SelectChannel(channel, items[channel]);
+            return views;
         }
 
         private void ShowViews(ScopeViews views)

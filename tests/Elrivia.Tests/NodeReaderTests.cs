@@ -18,11 +18,13 @@ namespace Elrivia.Tests
         [Fact]
         public void TypedReads()
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            XmlNode node = Node( "<Block id='12' gain='2.5' type='LinkTo'><Name>Add</Name><Enabled>true</Enabled></Block>" );
+            // A comma culture must not take the document's decimal point for a group separator.
+            CultureInfo.CurrentCulture = new CultureInfo( "de-DE" );
+            XmlNode node = Node( "<Block id='12' gain='2.5' type='LinkTo'><Name>Add</Name><Enabled>true</Enabled><Offset>0.25</Offset></Block>" );
 
             Assert.Equal( 12, NodeReader.GetIntAttribute( node, "id" ) );
             Assert.Equal( 2.5, NodeReader.GetDoubleAttribute( node, "gain" ) );
+            Assert.Equal( 0.25, NodeReader.GetDoubleFromSingleChildNode( node, "Offset" ) );
             Assert.Equal( BlockType.LinkTo, NodeReader.GetEnumAttribute( typeof( BlockType ), node, "type" ) );
             Assert.Equal( "Add", NodeReader.GetStringFromSingleChildNode( node, "Name" ) );
             Assert.True( NodeReader.GetBoolFromSingleChildNode( node, "Enabled" ) );

@@ -1309,27 +1309,23 @@ public partial class MainWindow : Window
 
     private void OnExitClick(object sender, RoutedEventArgs eventArguments)
     {
-        if(driveSupport.serialPort != null && driveSupport.serialPort.IsOpen)
-        {
-            driveSupport.serialPort.Close();
-        }
-
-        // Close raises OnClosing, which checks the serial port again before the tools are asked.
+        // Close raises OnClosing, which asks the tools before the serial port is closed.
         Close();
     }
 
     private void OnClosing(object sender, CancelEventArgs eventArguments)
     {
-        if(driveSupport.serialPort != null && driveSupport.serialPort.IsOpen)
-        {
-            driveSupport.serialPort.Close();
-        }
-
-        // Either tool can cancel the close through CanClose.
+        // Either tool can cancel the close through CanClose; the links then stay up.
         if(toolSelector.PlcToolAvailable && plcTool.CanClose() == false)
             eventArguments.Cancel = true;
         if(toolSelector.ParameterToolAvailable && parameterTool.CanClose() == false)
             eventArguments.Cancel = true;
+        if(eventArguments.Cancel)
+            return;
+        if(driveSupport.serialPort != null && driveSupport.serialPort.IsOpen)
+        {
+            driveSupport.serialPort.Close();
+        }
         if(toolSelector.MonitorToolAvailable)
             driveSystemView?.DisconnectMonitor();
         if(toolSelector.ScopeToolAvailable)

@@ -153,20 +153,21 @@ namespace Elrivia.OptiToolsStudio
                 bool success;
                 if (isBle)
                 {
-                    // This only shows a message. The erase or format still runs afterwards.
+                    // A locked stick is left alone.
                     if (driveSystem.SelectedDrive.Drive.DriveSupport.comms.IsOperationAllowed() == false &&
                         driveSystem.SelectedDrive.Drive.DriveSupport.BLEStickLocked())
                     {
                         MainWindow.ShowInformationMessage(
                             string.Format(Strings.OptionOptistickLocked, BrandingStrings.optiStickBLEMenuName));
+                        IsEnabled = true;
+                        return;
                     }
 
                     success = driveSystem.EraseParametersOrFormatOptistick(GetCommandValue());
 
                     // Disconnect device when in factory state
-                    if (cmdSelection == CommandSelectionEnum.Format)
+                    if (success && cmdSelection == CommandSelectionEnum.Format)
                     {
-                        // Runs after any Format attempt, whether or not it succeeded.
                         driveSystem.BLEDisconnectDevice();
                     }
                 }

@@ -148,6 +148,7 @@ public class BlockDiagramSystem
 
         // Remove the block
         this.compositeBlocks.Remove (block) ;
+        block.RequestSequenceShuffle -= OnBlockRequestSequenceShuffle ;
     }
 
     /// <summary>

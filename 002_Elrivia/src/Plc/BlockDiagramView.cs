@@ -1101,6 +1101,8 @@ namespace Elrivia.Plc
         private void CreateBlockView( BlockInstantiation block )
         {
             var blockView = new BlockView( block, this.sourceDescriptionFinder );
+            blockView.LinkLabelManager = this.linkLabelManager;
+            blockView.UserParameterManager = this.userParameterManager;
 
             this.blockViews.Add( blockView );
 

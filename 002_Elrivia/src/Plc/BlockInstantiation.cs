@@ -216,6 +216,7 @@ public class BlockInstantiation
             if (this.position.X != value.X || this.position.Y != value.Y)
             {
                 // Save the new position in place of the old 
+                this.position.Changed -= OnPositionChanged ;
                 this.position = value ;
                 // The passed object itself is kept, not a copy, and its Changed event is watched.
                 // Later edits to its X or Y therefore move the connection points through

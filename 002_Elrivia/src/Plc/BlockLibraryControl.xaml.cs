@@ -63,6 +63,7 @@ namespace Elrivia.Plc
         private void CreateSelectionTree()
         {
             this.blockGroupsTreeViewItem.Items.Clear();
+            this.treeItemGroupMap.Clear();
             foreach ( BlockLibraryGroup group in this.library.Groups )
             {
                 StackPanel panel = new StackPanel();
@@ -109,6 +110,8 @@ namespace Elrivia.Plc
         {
             // Previews are rebuilt from the entries on every selection, never reused.
             this.blockSelectionStackPanel.Children.Clear();
+            this.blockViewEntryMap.Clear();
+            this.connectorViewEntryMap.Clear();
 
             if ( this.selectedGroup != null )
             {

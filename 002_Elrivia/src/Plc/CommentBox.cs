@@ -117,6 +117,7 @@ namespace Elrivia.Plc
             {
                 // Unlike the other setters, this raises PositionChanged even when the same
                 // Position is assigned.
+                this.position.Changed -= OnPositionChanged;
                 this.position = value;
                 this.position.Changed += OnPositionChanged;
                 if ( this.PositionChanged != null )

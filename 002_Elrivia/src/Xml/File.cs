@@ -147,7 +147,9 @@ namespace Elrivia.Xml
             CheckFileName(schemaFilename);
 
             // read the schema file
-            XmlSchema schema = XmlSchema.Read(XmlReader.Create(schemaFilename), null);
+            XmlSchema schema;
+            using (XmlReader schemaReader = XmlReader.Create(schemaFilename))
+                schema = XmlSchema.Read(schemaReader, null);
             string targetNamespace = null;
             if (schema.TargetNamespace != null)
             {

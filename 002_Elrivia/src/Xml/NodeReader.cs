@@ -132,9 +132,8 @@ namespace Elrivia.Xml
         static public double GetDoubleAttribute(XmlNode node, string attributeName)
         {
             double value = 0;
-            // Parsing uses the current culture and allows group separators, so under an English
-            // culture "1,5" is read as 15, not 1.5.
-            if (!double.TryParse(GetStringAttribute(node, attributeName), out value))
+            // Documents are written with a decimal point whatever the culture.
+            if (!double.TryParse(GetStringAttribute(node, attributeName), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new Exception("Attribute <" + attributeName + "> in <" + node.Name + "> is not an double");
             }
@@ -152,7 +151,7 @@ namespace Elrivia.Xml
         {
             float value = 0;
             // The same culture rule as the double reader applies here.
-            if (!float.TryParse(GetStringAttribute(node, attributeName), out value))
+            if (!float.TryParse(GetStringAttribute(node, attributeName), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new Exception("Attribute <" + attributeName + "> in <" + node.Name + "> is not an float");
             }
@@ -533,7 +532,7 @@ namespace Elrivia.Xml
         static public double GetDoubleFromSingleChildNode(XmlNode node, string childNodeName)
         {
             double value = 0;
-            if (!double.TryParse(GetStringFromSingleChildNode(node, childNodeName), out value))
+            if (!double.TryParse(GetStringFromSingleChildNode(node, childNodeName), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new Exception("Node <" + node.Name + "> is not a double node");
             }
@@ -549,7 +548,7 @@ namespace Elrivia.Xml
         static public float GetFloatFromSingleChildNode(XmlNode node, string childNodeName)
         {
             float value = 0;
-            if (!float.TryParse(GetStringFromSingleChildNode(node, childNodeName), out value))
+            if (!float.TryParse(GetStringFromSingleChildNode(node, childNodeName), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new Exception("Node <" + node.Name + "> is not a float node");
             }
@@ -612,7 +611,7 @@ namespace Elrivia.Xml
         static public double GetDoubleFromNode(XmlNode node)
         {
             double value = 0;
-            if (!double.TryParse(GetStringFromNode(node), out value))
+            if (!double.TryParse(GetStringFromNode(node), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new Exception("Node <" + node.Name + "> is not an double node");
             }
@@ -627,7 +626,7 @@ namespace Elrivia.Xml
         static public float GetFloatFromNode(XmlNode node)
         {
             float value = 0;
-            if (!float.TryParse(GetStringFromNode(node), out value))
+            if (!float.TryParse(GetStringFromNode(node), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new Exception("Node <" + node.Name + "> is not an float node");
             }

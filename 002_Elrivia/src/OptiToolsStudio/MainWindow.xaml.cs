@@ -262,8 +262,7 @@ public partial class MainWindow : Window
                 {
                     if (string.IsNullOrEmpty(Properties.Settings.Default.AppVersionOnServer) == false)
                     {
-                        Version settingsVersion;
-                        settingsVersion = new Version(Properties.Settings.Default.AppVersionOnServer);
+                        Version settingsVersion = new Version(Properties.Settings.Default.AppVersionOnServer);
                         if (settingsVersion.CompareTo(networkVersion) != 0)
                         {
                             Properties.Settings.Default.NoOTSUpgrade = false;
@@ -511,9 +510,9 @@ public partial class MainWindow : Window
     {
         get
         {
-            Assembly ass = Assembly.GetEntryAssembly();
-            if(ass == null) return "";
-            object[] customAttribute = ass.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false);
+            Assembly entryAssembly = Assembly.GetEntryAssembly();
+            if(entryAssembly == null) return "";
+            object[] customAttribute = entryAssembly.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false);
             if(customAttribute.Length == 0) return "";
             string res = ((AssemblyInformationalVersionAttribute)customAttribute[0]).InformationalVersion;
             if(string.IsNullOrEmpty(res)) res = "";
@@ -600,8 +599,7 @@ public partial class MainWindow : Window
         {
             Owner = this
         };
-        bool? res = fm.ShowDialog();
-        return (res == true);
+        return fm.ShowDialog() == true;
     }
 
     /// <summary>
@@ -609,12 +607,12 @@ public partial class MainWindow : Window
     /// </summary>
     private string SelectNfcReader(IEnumerable listOfItems)
     {
-        SelectionWindow ds = new SelectionWindow(listOfItems)
+        SelectionWindow selectionWindow = new SelectionWindow(listOfItems)
         {
             Owner = this
         };
-        bool? result = ds.ShowDialog();
-        return result == true ? ds.SelectedItem : "";
+        bool? result = selectionWindow.ShowDialog();
+        return result == true ? selectionWindow.SelectedItem : "";
     }
 
     private void SetupVisibility()
@@ -697,9 +695,9 @@ public partial class MainWindow : Window
     /// </summary>
     private void AdjustWindowSize()
     {
-        if(SystemParameters.PrimaryScreenHeight < DefaultHeight + 50 && SystemParameters.PrimaryScreenHeight > 100)
+        if(SystemParameters.PrimaryScreenHeight < DefaultHeight + DefaultOffset && SystemParameters.PrimaryScreenHeight > 100)
             Height = SystemParameters.PrimaryScreenHeight - DefaultOffset;
-        if(SystemParameters.PrimaryScreenWidth < DefaultWidth + 50 && SystemParameters.PrimaryScreenWidth > 100)
+        if(SystemParameters.PrimaryScreenWidth < DefaultWidth + DefaultOffset && SystemParameters.PrimaryScreenWidth > 100)
             Width = SystemParameters.PrimaryScreenWidth - DefaultOffset;
     }
 
@@ -1913,8 +1911,7 @@ public partial class MainWindow : Window
         {
             Owner = Application.Current.MainWindow
         };
-        bool? r = fmw.ShowDialog();
-        return r == true;
+        return fmw.ShowDialog() == true;
     }
 
     /// <summary>

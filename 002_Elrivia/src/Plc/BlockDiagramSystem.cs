@@ -168,16 +168,16 @@ public class BlockDiagramSystem
         sequencedBlocks.Sort (CompareBlockSequences) ;
 
         // Update sequence numbers
-        int sequnceNumber = 0 ;
+        int index = 0 ;
         // Numbers are reassigned from 1 in sorted order, closing gaps and duplicates, so existing
         // numbers 2, 5, 5, 9 become 1, 2, 3, 4. List.Sort is not stable, so blocks with equal
         // numbers may end up in either order.
-        for ( ; sequnceNumber < sequencedBlocks.Count ; ++sequnceNumber)
+        for ( ; index < sequencedBlocks.Count ; ++index)
         {
             // Update the sequence number
-            sequencedBlocks[sequnceNumber].SequenceNumber = sequnceNumber + 1;
+            sequencedBlocks[index].SequenceNumber = index + 1;
             // This total is the upper bound that ShuffleSequenceNumber checks against.
-            sequencedBlocks[sequnceNumber].MaxSequenceNumber = sequencedBlocks.Count ;
+            sequencedBlocks[index].MaxSequenceNumber = sequencedBlocks.Count ;
         }
 
         // Notify maximums

@@ -1428,7 +1428,7 @@ namespace Elrivia.Plc
         /// </summary>
         private void CalculatePollIndex( SimpleBlock block )
         {
-            bool[] pollIndex = new bool[9];
+            bool[] slotTaken = new bool[9];
             int currentPollCount = 0;
             int registerLengths = 1;
             bool valid = false;
@@ -1451,7 +1451,7 @@ namespace Elrivia.Plc
                         {
                             if( ( currentPollCount + i ) <= 8 )
                             {
-                                pollIndex[currentPollCount + i] = true;
+                                slotTaken[currentPollCount + i] = true;
                             }
                         }
                     }
@@ -1460,7 +1460,7 @@ namespace Elrivia.Plc
                 // the library entry.
                 for( int i = 1; i <= 8; i++ )
                 {
-                    if( !pollIndex[i] )
+                    if( !slotTaken[i] )
                     {
                         valid = true;
                         ( ( (ReadModbusProperty)block.Properties[0] ) ).CurrentPollIndex = i;
@@ -1487,13 +1487,13 @@ namespace Elrivia.Plc
                         // marked.
                         if( currentPollCount <= 8 )
                         {
-                            pollIndex[currentPollCount] = true;
+                            slotTaken[currentPollCount] = true;
                         }
                     }
                 }
                 for( int i = 1; i <= 8; i++ )
                 {
-                    if( !pollIndex[i] )
+                    if( !slotTaken[i] )
                     {
                         valid = true;
                         ( ( (WriteModbusProperty)block.Properties[0] ) ).CurrentPollIndex = i;

@@ -513,7 +513,7 @@ public class BlockInstantiation
         blockHeight = Math.Max (blockHeight, FunctionBlockMinHeight) ;
 
         // Determine the vertical centre of the block so that input and output connectors are lined up across from each other
-        int por = ((blockHeight + BlockInstantiation.FunctionBlockTitleHeight) / 2) ;
+        int verticalCentre = ((blockHeight + BlockInstantiation.FunctionBlockTitleHeight) / 2) ;
 
         // Position the enable connection point if there is one
         if (null != enableConnectionPoint)
@@ -522,10 +522,11 @@ public class BlockInstantiation
         // Position the input transfer connection points
         if (inputConnectionPoints.Count > 0)
         {
-            // Inputs are centred on por, half way between the bottom of the title and the bottom
-            // of the block. Example: 3 inputs and 1 output give height 3 + 3*4 + 2 = 17 and por
-            // (17 + 3) / 2 = 10, so the inputs sit at y 6, 10 and 14 and the single output at 10.
-            int y = por - ((inputConnectionPoints.Count - 1) * FunctionBlockConnectionSpacing) / 2 ;
+            // Inputs are centred on verticalCentre, half way between the bottom of the title and
+            // the bottom of the block. Example: 3 inputs and 1 output give height 3 + 3*4 + 2 = 17
+            // and verticalCentre (17 + 3) / 2 = 10, so the inputs sit at y 6, 10 and 14 and the
+            // single output at 10.
+            int y = verticalCentre - ((inputConnectionPoints.Count - 1) * FunctionBlockConnectionSpacing) / 2 ;
             foreach (ConnectionPoint inputConnectionPoint in inputConnectionPoints)
             {
                 // Inputs go on the left edge at x 0, or on the right edge at x 18 when flipped.
@@ -539,8 +540,9 @@ public class BlockInstantiation
         if (outputConnectionPoints.Count > 0)
         {
             // Outputs use the same centre as inputs, so points on opposite edges line up. With
-            // integer division, 2 outputs on a 12-high block give por 7 and y values 5 and 9.
-            int y = por - ((outputConnectionPoints.Count - 1) * BlockInstantiation.FunctionBlockConnectionSpacing) / 2 ;
+            // integer division, 2 outputs on a 12-high block give verticalCentre 7 and y values 5
+            // and 9.
+            int y = verticalCentre - ((outputConnectionPoints.Count - 1) * BlockInstantiation.FunctionBlockConnectionSpacing) / 2 ;
             foreach (ConnectionPoint outputConnectionPoint in outputConnectionPoints)
             {
                 outputConnectionPoint.RelativePosition = new Position (IsFlipped ? 0 : BlockInstantiation.FunctionBlockWidth, y) ;
@@ -702,31 +704,31 @@ public class BlockInstantiation
     private void AddPropertyInstantiation (Property property)
     {
         // Is the property an instantiation of a RealProperty?
-        PropertyInstantiation newProerptyInstantiation ;
+        PropertyInstantiation newPropertyInstantiation ;
         // The first matching type wins, so if one property type derives from another, the derived
         // type must be tested first. An unknown property type throws, which aborts either
         // construction or the Added notification.
         if (property is RealProperty)
-            newProerptyInstantiation = new RealPropertyInstantiation (property as RealProperty) ;
+            newPropertyInstantiation = new RealPropertyInstantiation (property as RealProperty) ;
         else if (property is StringProperty)
-            newProerptyInstantiation = new StringPropertyInstantiation (property as StringProperty) ;
+            newPropertyInstantiation = new StringPropertyInstantiation (property as StringProperty) ;
         else if (property is SelectionProperty)
-            newProerptyInstantiation = new SelectionPropertyInstantiation (property as SelectionProperty) ;
+            newPropertyInstantiation = new SelectionPropertyInstantiation (property as SelectionProperty) ;
         else if (property is TableProperty)
-            newProerptyInstantiation = new TablePropertyInstantiation (property as TableProperty) ;
+            newPropertyInstantiation = new TablePropertyInstantiation (property as TableProperty) ;
         else if (property is InterpolationProperty)
-            newProerptyInstantiation = new InterpolationPropertyInstantiation (property as InterpolationProperty) ;
+            newPropertyInstantiation = new InterpolationPropertyInstantiation (property as InterpolationProperty) ;
         else if (property is ReadModbusProperty)
-            newProerptyInstantiation = new ReadModbusPropertyInstantiation (property as ReadModbusProperty) ;
+            newPropertyInstantiation = new ReadModbusPropertyInstantiation (property as ReadModbusProperty) ;
         else if (property is WriteModbusProperty)
-            newProerptyInstantiation = new WriteModbusPropertyInstantiation (property as WriteModbusProperty) ;
+            newPropertyInstantiation = new WriteModbusPropertyInstantiation (property as WriteModbusProperty) ;
         else
             throw new System.ApplicationException ("Unknown property type") ;
 
         // Add the propert instantiation to the block
-        this.properties.Add (newProerptyInstantiation) ;
+        this.properties.Add (newPropertyInstantiation) ;
         // Each property's value changes are forwarded as this instance's PropertyValueChanged.
-        newProerptyInstantiation.ValueChanged += OnPropertyValueChanged ;
+        newPropertyInstantiation.ValueChanged += OnPropertyValueChanged ;
     }
 
     /// <summary>

@@ -198,7 +198,7 @@ namespace Elrivia.Xml
             settings.Schemas.Add(null, schemaFileName);
             settings.ValidationType = ValidationType.Schema;
             settings.IgnoreComments = true;
-            settings.ValidationEventHandler += new ValidationEventHandler(SchemaValidationHandler);
+            settings.ValidationEventHandler += SchemaValidationHandler;
 
             XmlReader reader = XmlReader.Create(dataFileName, settings);
             try

@@ -497,7 +497,7 @@ namespace Elrivia.Xml
         /// <summary>
         /// This returns an enum value for the child node, or throws
         /// </summary>
-        /// <param name="time">the enum type</param>
+        /// <param name="type">the enum type</param>
         /// <param name="node">the node of interest</param>
         /// <param name="childNodeName">the child node name of interest</param>
         /// <returns>the value of the child</returns>
@@ -666,7 +666,7 @@ namespace Elrivia.Xml
         /// <summary>
         /// This returns an enum from the given node, or throws
         /// </summary>
-        /// <param name="time">the enum to containing the value of interest</param>
+        /// <param name="type">the enum to containing the value of interest</param>
         /// <param name="node">the node containing the value of interest</param>
         /// <returns>the node value</returns>
         static public Object GetEnumFromNode(Type type, XmlNode node)

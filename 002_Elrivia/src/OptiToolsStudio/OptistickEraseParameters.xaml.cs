@@ -15,10 +15,10 @@ namespace Elrivia.OptiToolsStudio
         private readonly bool isBle;
         private CommandSelectionEnum cmdSelection;
 
-        private bool isEDriveCheckBox;
-        private bool isPDriveCheckBox;
-        private bool isPlcCheckBox;
-        private bool isVDriveCheckBox;
+        private bool isEDriveChecked;
+        private bool isPDriveChecked;
+        private bool isPlcChecked;
+        private bool isVDriveChecked;
 
         internal OptistickEraseParameters(DriveSystemView dSystem, bool isBle)
         {
@@ -90,10 +90,10 @@ namespace Elrivia.OptiToolsStudio
             {
                 case CommandSelectionEnum.Erase:
                     // Erase needs at least one parameter set ticked before OK is enabled.
-                    OkButton.IsEnabled = isEDriveCheckBox
-                                      || isPDriveCheckBox
-                                      || isVDriveCheckBox
-                                      || isPlcCheckBox;
+                    OkButton.IsEnabled = isEDriveChecked
+                                      || isPDriveChecked
+                                      || isVDriveChecked
+                                      || isPlcChecked;
                     OptistickSelectionGroup.IsEnabled = true;
                     break;
 
@@ -123,10 +123,10 @@ namespace Elrivia.OptiToolsStudio
         {
             // One handler serves both Checked and Unchecked, so all four boxes are read again each
             // time.
-            isEDriveCheckBox = EDriveCheckBox.IsChecked == true;
-            isPDriveCheckBox = PDriveCheckBox.IsChecked == true;
-            isVDriveCheckBox = VDriveCheckBox.IsChecked == true;
-            isPlcCheckBox = PlcCheckBox.IsChecked == true;
+            isEDriveChecked = EDriveCheckBox.IsChecked == true;
+            isPDriveChecked = PDriveCheckBox.IsChecked == true;
+            isVDriveChecked = VDriveCheckBox.IsChecked == true;
+            isPlcChecked = PlcCheckBox.IsChecked == true;
 
             SetupGuiState();
         }
@@ -174,10 +174,10 @@ namespace Elrivia.OptiToolsStudio
                 else
                 {
                     success = driveSystem.EraseOptistickViaNfc(
-                        isEDriveCheckBox,
-                        isPDriveCheckBox,
-                        isVDriveCheckBox,
-                        isPlcCheckBox);
+                        isEDriveChecked,
+                        isPDriveChecked,
+                        isVDriveChecked,
+                        isPlcChecked);
 
                     // A failed NFC erase returns here without the fail message below.
                     if (!success)
@@ -221,24 +221,24 @@ namespace Elrivia.OptiToolsStudio
             switch (cmdSelection)
             {
                 case CommandSelectionEnum.Erase:
-                    if (isEDriveCheckBox)
+                    if (isEDriveChecked)
                     {
                         commandValue = (ushort) (commandValue + 1);
                     }
 
-                    if (isPDriveCheckBox)
+                    if (isPDriveChecked)
                     {
                         commandValue = (ushort) (commandValue + 2);
                     }
 
-                    if (isVDriveCheckBox)
+                    if (isVDriveChecked)
                     {
                         commandValue = (ushort) (commandValue + 4);
                     }
 
                     // If the PLC box is collapsed by branding, it stays unchecked, so bit 8 is
                     // never set.
-                    if (isPlcCheckBox)
+                    if (isPlcChecked)
                     {
                         commandValue = (ushort) (commandValue + 8);
                     }

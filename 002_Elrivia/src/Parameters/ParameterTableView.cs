@@ -178,9 +178,9 @@ namespace Elrivia.Parameters
 
         private void Apply(Dictionary<DriveParameter, double> values)
         {
-            foreach (KeyValuePair<DriveParameter, double> value in values)
+            foreach (KeyValuePair<DriveParameter, double> entry in values)
             {
-                value.Key.Value = value.Value;
+                entry.Key.Value = entry.Value;
             }
 
             IsModified = false;

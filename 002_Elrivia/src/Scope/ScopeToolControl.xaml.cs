@@ -208,8 +208,8 @@ namespace Elrivia.Scope
             XmlNode root = LoadRoot(filePath, "ScopeSettings");
             try
             {
-                double triggerLevel = ReadNumber(NodeReader.GetMandatorySingleChildNode(root, "TriggerLevel"));
-                SelectChannels(root).LoggingControllerView.TriggerLevel = triggerLevel;
+                double level = ReadNumber(NodeReader.GetMandatorySingleChildNode(root, "TriggerLevel"));
+                SelectChannels(root).LoggingControllerView.TriggerLevel = level;
             }
             catch(NodeReader.Exception exception)
             {
